@@ -3,11 +3,8 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using NAF.Plugin.UI;
 using NetOpenX50;
 using Newtonsoft.Json;
-using welriDor.Common.EventArgs;
 using welriDor.Common.Models;
 using welriDor.Common.Models.Enums;
-using welriDor.Common.Properties;
-using welriDor.Common.Provider;
 using welriDor.Common.Utility;
 using System;
 using System.Collections.Generic;
@@ -17,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using fenmeLia.Models;
 using fenmeLia.Process;
-using fenmeLia.Provider;
 
 namespace fenmeLia
 {
@@ -87,7 +83,7 @@ namespace fenmeLia
                 // Posted rows overwrite the defaults with the values saved in the ERP records.
                 if (!string.IsNullOrWhiteSpace(erpFicheNo))
                 {
-                    if (voucherType == (int)TransactionVoucherType.EFT || voucherType == (int)TransactionVoucherType.Remittal)
+                    if (voucherType == (int)TransactionVoucherType.Transfer || voucherType == (int)TransactionVoucherType.HavaleEft)
                     {
                         Models.BankLogTraDetail bankLogTra = ProcessHelper.GetBankaLogTra(erpFicheNo);
                         // IslemTipi 1 or 2 means the counter account is a bank, and 0 means a
@@ -106,7 +102,7 @@ namespace fenmeLia
                         projeKod = bankLogTra.ProjeKodu;
                         dekontNo = bankLogTra.DekontNo;
                     }
-                    if (voucherType == (int)TransactionVoucherType.MailOrder || voucherType == (int)TransactionVoucherType.Virman)
+                    if (voucherType == (int)TransactionVoucherType.CreditCard || voucherType == (int)TransactionVoucherType.Other)
                     {
                         List<DekoTraDetail> getDekoTra = ProcessHelper.GetDekoTra(erpFicheNo);
 
@@ -120,14 +116,14 @@ namespace fenmeLia
                         dekontNo = getDekoTra.FirstOrDefault()?.FisNo.ToString();
                         if (voucherType == 6) creditCardNo = getDekoTra.FirstOrDefault()?.ACIKLAMA2;
                     }
-                    if (voucherType == (int)TransactionVoucherType.RollOver || voucherType == (int)TransactionVoucherType.Ciro)
+                    if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
                     {
                         // Detail codes: roll-over credit 1, debit 2; ciro credit 3, debit 4. Both
                         // "Credit" and "Alacak" count as the credit side.
                         int voucherTypeDetail = 1;
-                        if (voucherType == (int)TransactionVoucherType.RollOver)
+                        if (voucherType == (int)TransactionVoucherType.Check)
                             voucherTypeDetail = x.Type == "Credit" || x.Type == "Alacak" ? 1 : 2;
-                        if (voucherType == (int)TransactionVoucherType.Ciro)
+                        if (voucherType == (int)TransactionVoucherType.Bill)
                             voucherTypeDetail = x.Type == "Credit" || x.Type == "Alacak" ? 3 : 4;
 
                         List<CheckBillModel> checkBillModels = ProcessHelper.GetCheckBillDekontFromTable(x.Id, voucherTypeDetail);
@@ -144,7 +140,7 @@ namespace fenmeLia
                         projeKod = string.Join(";", checkBillModels.Select(s => s.ProjectCode).Distinct().ToList());
                         muhRefKod = string.Join(";", checkBillModels.Select(s => s.MuhRefCode).Distinct().ToList());
                     }
-                    if (voucherType == (int)TransactionVoucherType.BankSafeDeposit)
+                    if (voucherType == (int)TransactionVoucherType.SafeDeposit)
                     {
                         // The saved columns come back by position: 0 safe deposit, 1 bank, 2
                         // salesperson, 3 project, 4 accounting reference.
@@ -158,32 +154,32 @@ namespace fenmeLia
                 }
                 else
                 {
-                    if (voucherType == (int)TransactionVoucherType.Remittal || voucherType == (int)TransactionVoucherType.EFT)
+                    if (voucherType == (int)TransactionVoucherType.HavaleEft || voucherType == (int)TransactionVoucherType.Transfer)
                     {
                         erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(x.OppositeIban, x.OppositeAccountNumber, x.CurrencyCode, x.Description, (TransactionVoucherType)voucherType, _netHesCode);
                         // EFT rows drop any customer code matched from the slip setting, because
                         // an EFT is completed by its bank code alone.
                         erpCustomerCode = string.Empty;
                     }
-                    if (voucherType == (int)TransactionVoucherType.Remittal)
+                    if (voucherType == (int)TransactionVoucherType.HavaleEft)
                     {
-                        erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(x.OppositeIban, x.OppositeAccountNumber, x.Description, TransactionVoucherType.Remittal);
+                        erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(x.OppositeIban, x.OppositeAccountNumber, x.Description, TransactionVoucherType.HavaleEft);
                     }
 
                     // When a remittal matches both a bank and a customer, the customer is kept and
                     // the bank code is cleared, so the row posts against a single counter account.
-                    if (voucherType == (int)TransactionVoucherType.Remittal && !string.IsNullOrEmpty(erpBankCode) && !string.IsNullOrEmpty(erpCustomerCode))
+                    if (voucherType == (int)TransactionVoucherType.HavaleEft && !string.IsNullOrEmpty(erpBankCode) && !string.IsNullOrEmpty(erpCustomerCode))
                     {
                         erpBankCode = string.Empty;
                     }
 
-                    if (voucherType == (int)TransactionVoucherType.RollOver || voucherType == (int)TransactionVoucherType.Ciro)
+                    if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
                     {
                         TCekSenType tCekSenType = TCekSenType.csMCEK;
-                        if (voucherType == (int)TransactionVoucherType.RollOver)
-                            tCekSenType = x.Type == "Credit" || x.Type == "Alacak" ? TCekSenType.csMCEK : TCekSenType.csKCEK;
-                        if (voucherType == (int)TransactionVoucherType.Ciro)
-                            tCekSenType = x.Type == "Credit" || x.Type == "Alacak" ? TCekSenType.csMSNT : TCekSenType.csKSNT;
+                        if (voucherType == (int)TransactionVoucherType.Check)
+                            tCekSenType = x.Type == "Credit" || x.Type == "Alacak" ? TCekSenType.csMCEK : TCekSenType.csBCEK;
+                        if (voucherType == (int)TransactionVoucherType.Bill)
+                            tCekSenType = x.Type == "Credit" || x.Type == "Alacak" ? TCekSenType.csMSEN : TCekSenType.csBSEN;
                         // TRY and YTL are normalised to TL so they compare with ERP currency
                         // values.
                         string accountCurrency = _accountInfo.Currency == "TRY" || _accountInfo.Currency == "YTL" ? "TL" : _accountInfo.Currency;
@@ -233,16 +229,16 @@ namespace fenmeLia
                             muhRefKod = string.Join(";", checkBillModels.Select(s => s.MuhRefCode).Distinct().ToList());
                         }
                     }
-                    if (voucherType == (int)TransactionVoucherType.BankSafeDeposit)
+                    if (voucherType == (int)TransactionVoucherType.SafeDeposit)
                     {
                         // Safe-deposit rows match the bank code from this screen's own account,
                         // not the opposite party.
-                        erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(_accountInfo.Iban, _accountInfo.AccountNo, _accountInfo.Currency, x.Description, TransactionVoucherType.BankSafeDeposit, _netHesCode);
+                        erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(_accountInfo.Iban, _accountInfo.AccountNo, _accountInfo.Currency, x.Description, TransactionVoucherType.SafeDeposit, _netHesCode);
                     }
 
                     // The document number is cut to 15 characters, e.g. a 20-character number
                     // keeps its first 15. BankDekontNo keeps the full value.
-                    if (voucherType != (int)TransactionVoucherType.Ciro && voucherType != (int)TransactionVoucherType.RollOver && voucherType != (int)TransactionVoucherType.BankSafeDeposit)
+                    if (voucherType != (int)TransactionVoucherType.Bill && voucherType != (int)TransactionVoucherType.Check && voucherType != (int)TransactionVoucherType.SafeDeposit)
                         dekontNo = x.DocumetNumber?.Length > 15 ? x.DocumetNumber.Substring(0, 15) : x.DocumetNumber;
                 }
 
@@ -274,7 +270,7 @@ namespace fenmeLia
                     AccountingCode = muhasebeKod,
                     DekontSeriNo = dekontSeriNo,
                     ErpCheckBillNo = erpCheckBillNo,
-                    Status = !string.IsNullOrEmpty(erpFicheNo) ? DataStatus.Was_Added.GetDescription() : GetSummaryStatusText(voucherType, erpBankCode, erpCustomerCode, erpCheckBillNo, muhasebeKod, creditCardNo, erpSafeDepositCode, projeKod, plasiyerKod, muhRefKod, out missingField),
+                    Status = !string.IsNullOrEmpty(erpFicheNo) ? DataStatus.Saved.GetDescription() : GetSummaryStatusText(voucherType, erpBankCode, erpCustomerCode, erpCheckBillNo, muhasebeKod, creditCardNo, erpSafeDepositCode, projeKod, plasiyerKod, muhRefKod, out missingField),
                     MissingField = missingField,
                     GeneralExplanation = description,
                     DekontNo = dekontNo,
@@ -306,12 +302,12 @@ namespace fenmeLia
             MissingField = "";
             switch ((TransactionVoucherType)voucherType)
             {
-                case TransactionVoucherType.EFT:
+                case TransactionVoucherType.Transfer:
                     hasDataComplete = !string.IsNullOrEmpty(erpBankCode);
                     if (string.IsNullOrEmpty(erpBankCode))
                         MissingField = "ErpBankCode";
                     break;
-                case TransactionVoucherType.Remittal:
+                case TransactionVoucherType.HavaleEft:
                     // A remittal needs either a customer or a bank code. When both are empty it
                     // reports "ErpCustomerCode,ErpBankCode".
                     hasDataComplete = !string.IsNullOrEmpty(erpCustomerCode) || !string.IsNullOrEmpty(erpBankCode);
@@ -323,19 +319,19 @@ namespace fenmeLia
                             MissingField += ",ErpBankCode";
                     }
                     break;
-                case TransactionVoucherType.Ciro:
-                case TransactionVoucherType.RollOver:
+                case TransactionVoucherType.Bill:
+                case TransactionVoucherType.Check:
                     hasDataComplete = !string.IsNullOrEmpty(erpCheckBillNo);
                     if (string.IsNullOrEmpty(erpCheckBillNo))
                         MissingField = "ErpCheckBillNo";
                     break;
-                case TransactionVoucherType.MailOrder:
-                case TransactionVoucherType.Virman:
+                case TransactionVoucherType.CreditCard:
+                case TransactionVoucherType.Other:
                     hasDataComplete = !string.IsNullOrEmpty(accountingCode);
                     if (string.IsNullOrEmpty(accountingCode))
                         MissingField = "AccountingCode";
                     break;
-                case TransactionVoucherType.BankSafeDeposit:
+                case TransactionVoucherType.SafeDeposit:
                     hasDataComplete = !string.IsNullOrEmpty(erpSafeDepositCode);
                     if (string.IsNullOrEmpty(erpSafeDepositCode))
                         MissingField = "ErpSafeDepositCode";
@@ -344,7 +340,7 @@ namespace fenmeLia
 
             // A visible project, salesperson or reference column makes that code required, except
             // on cheque voucher types.
-            if (voucherType != (int)TransactionVoucherType.RollOver && voucherType != (int)TransactionVoucherType.Ciro)
+            if (voucherType != (int)TransactionVoucherType.Check && voucherType != (int)TransactionVoucherType.Bill)
             {
                 if (colProjectCode.Visible && string.IsNullOrEmpty(projeKod))
                 {
@@ -363,7 +359,7 @@ namespace fenmeLia
                 }
             }
 
-            return hasDataComplete ? DataStatus.Registrable.GetDescription() : DataStatus.Not_Registrable.GetDescription();
+            return hasDataComplete ? DataStatus.ReadyToRegister.GetDescription() : DataStatus.MissingData.GetDescription();
         }
 
         /// <summary>
@@ -376,19 +372,19 @@ namespace fenmeLia
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
-                account.VoucherType = (int)TransactionVoucherType.Remittal;
+                account.VoucherType = (int)TransactionVoucherType.HavaleEft;
                 account.ErpBankCode = string.Empty;
                 account.ErpCustomerCode = string.Empty;
                 // An existing ERP document number is kept. Otherwise the bank's full document
                 // number is used.
                 account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? account.BankDekontNo : account.DekontNo;
-                var erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Description, TransactionVoucherType.Remittal);
-                var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Currency, account.Description, TransactionVoucherType.Remittal, _netHesCode);
+                var erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Description, TransactionVoucherType.HavaleEft);
+                var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Currency, account.Description, TransactionVoucherType.HavaleEft, _netHesCode);
                 // Status here depends only on the bank and customer match. The project,
                 // salesperson and reference columns are not checked.
                 if (string.IsNullOrEmpty(erpCustomerCode) && string.IsNullOrEmpty(erpBankCode))
                 {
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.Not_Registrable.GetDescription());
+                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.MissingData.GetDescription());
                 }
                 else
                 {
@@ -401,7 +397,7 @@ namespace fenmeLia
 
                     account.ErpCustomerCode = erpCustomerCode;
                     account.ErpBankCode = erpBankCode;
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.Registrable.GetDescription());
+                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.ReadyToRegister.GetDescription());
                 }
                 gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
                 gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);

@@ -31,7 +31,7 @@ namespace fenmeLia
         /// </summary>
         private async Task ChangeSlipTypeToVirement(IEnumerable<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers)
         {
-            TransactionVoucherType voucherType = TransactionVoucherType.Virement;
+            TransactionVoucherType voucherType = TransactionVoucherType.Transfer;
             int count = 0;
             foreach (var account in accountSummaries)
             {
@@ -77,7 +77,7 @@ namespace fenmeLia
         /// </summary>
         private void ChangeSlipTypeToBank(IEnumerable<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers)
         {
-            TransactionVoucherType voucherType = TransactionVoucherType.BankOperation;
+            TransactionVoucherType voucherType = TransactionVoucherType.Other;
             int count = 0;
             foreach (var account in accountSummaries)
             {
@@ -112,19 +112,19 @@ namespace fenmeLia
 
                 // csMCEK only survives when voucherType is neither CheckBill nor Bill.
                 TCekSenType cekSenType = TCekSenType.csMCEK;
-                if (voucherType == TransactionVoucherType.CheckBill)
+                if (voucherType == TransactionVoucherType.Check)
                 {
                     // Both the English and the Turkish label count as credit. Any other Type value
                     // takes the second branch.
                     cekSenType = account.Type == "Credit" || account.Type == "Alacak" ?
                         TCekSenType.csMCEK
-                        : TCekSenType.csCSEN;
+                        : TCekSenType.csBCEK;
                 }
                 if (voucherType == TransactionVoucherType.Bill)
                 {
                     cekSenType = account.Type == "Credit" || account.Type == "Alacak" ?
-                        TCekSenType.csBORC
-                        : TCekSenType.csALSN;
+                        TCekSenType.csMSEN
+                        : TCekSenType.csBSEN;
                 }
 
                 var checkBillModels = ProcessHelper.GetErpChecksByDescription(account.Description, cekSenType);
@@ -193,12 +193,12 @@ namespace fenmeLia
                 account.VoucherType = (int)voucherType;
 
                 account.ErpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(_accountInfo.Iban,
-                _accountInfo.AccountNo, _accountInfo.Currency, account.Description, TransactionVoucherType.SafetyCardInput, _netHesCode);
+                _accountInfo.AccountNo, _accountInfo.Currency, account.Description, TransactionVoucherType.SafeDeposit, _netHesCode);
 
                 // Uses the first SlipSettings entry for SafetyCardInput. Without one,
                 // ErpSafeDepositCode keeps whatever value the account already held, and Status is
                 // decided from that.
-                SlipSettings slipSetting = _firmSettings.SlipSettings.Where(f => f.TransactionVoucherType == (int)TransactionVoucherType.SafetyCardInput).FirstOrDefault();
+                SlipSettings slipSetting = _firmSettings.SlipSettings.Where(f => f.TransactionVoucherType == (int)TransactionVoucherType.SafeDeposit).FirstOrDefault();
                 if (slipSetting != null)
                 {
                     account.ErpSafeDepositCode = slipSetting.SafeDepositCard;
@@ -227,7 +227,7 @@ namespace fenmeLia
         /// Applies the chosen voucher type to the selected rows, then fills plasiyer, project,
         /// accounting and related codes from the firm's slip settings for that type.
         /// </summary>
-        private async Task ChangeSlipType(TransactionVoucherType voucherType = TransactionVoucherType.Remittal)
+        private async Task ChangeSlipType(TransactionVoucherType voucherType = TransactionVoucherType.HavaleEft)
         {
             var changeSlipTypeVM = ChangeSlipTypeForm.Show(voucherType);
             if (changeSlipTypeVM.DialogResult == DialogResult.Yes)
@@ -252,26 +252,26 @@ namespace fenmeLia
 
                 switch (changeSlipTypeVM.SlipType)
                 {
-                    case TransactionVoucherType.Remittal:
+                    case TransactionVoucherType.HavaleEft:
                         await ChangeSlipTypeToRemittalOrEft(accountSummaryData, accountSumIndexNumbers);
                         break;
-                    case TransactionVoucherType.Virement:
+                    case TransactionVoucherType.Transfer:
                         await ChangeSlipTypeToVirement(accountSummaryData, accountSumIndexNumbers);
                         break;
-                    case TransactionVoucherType.BankOperation:
+                    case TransactionVoucherType.Other:
                         ChangeSlipTypeToBank(accountSummaryData, accountSumIndexNumbers);
                         break;
-                    case TransactionVoucherType.CheckBill:
-                        ChangeSlipTypeToCheckBill(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.CheckBill);
+                    case TransactionVoucherType.Check:
+                        ChangeSlipTypeToCheckBill(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.Check);
                         break;
                     case TransactionVoucherType.Bill:
                         ChangeSlipTypeToCheckBill(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.Bill);
                         break;
-                    case TransactionVoucherType.CreditCardInput:
-                        ChangeSlipTypeToCreditCard(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.CreditCardInput);
+                    case TransactionVoucherType.CreditCard:
+                        ChangeSlipTypeToCreditCard(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.CreditCard);
                         break;
-                    case TransactionVoucherType.SafetyCardInput:
-                        await ChangeSlipTypeToSafeDeposit(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.SafetyCardInput);
+                    case TransactionVoucherType.SafeDeposit:
+                        await ChangeSlipTypeToSafeDeposit(accountSummaryData, accountSumIndexNumbers, TransactionVoucherType.SafeDeposit);
                         break;
                     default:
                         break;
@@ -342,14 +342,14 @@ namespace fenmeLia
 
                 // Both flags are false for every type except CreditCardInput when the list is
                 // non-empty. With an empty list both are true, since 0 == 0.
-                bool isAllCredit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCardInput && x.DebitOrCredit == "B").Count == accountSummaryData.Count;
-                bool isAllDebit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCardInput && x.DebitOrCredit == "A").Count == accountSummaryData.Count;
+                bool isAllCredit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard && x.DebitOrCredit == "B").Count == accountSummaryData.Count;
+                bool isAllDebit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard && x.DebitOrCredit == "A").Count == accountSummaryData.Count;
 
                 string message = string.Empty;
                 // For card input, all "B" rows get the full success message and all "A" rows get
                 // none, because nothing was changed. A mix reports that only the "B" rows were
                 // changed.
-                if (!(changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCardInput) || isAllCredit)
+                if (!(changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard) || isAllCredit)
                     message = "Seçilen kayıtların fiş türü başarıyla değiştirilmiştir.";
                 else if (isAllDebit)
                     message = string.Empty;
@@ -414,12 +414,12 @@ namespace fenmeLia
         {
             switch ((TransactionVoucherType)voucherType)
             {
-                case TransactionVoucherType.Remittal:
+                case TransactionVoucherType.HavaleEft:
                     if (debitOrCredit == "A") return "AND TRCODE = 3";
                     return "AND TRCODE = 4";
-                case TransactionVoucherType.Virement:
+                case TransactionVoucherType.Transfer:
                     return "AND TRCODE = 2";
-                case TransactionVoucherType.BankOperation:
+                case TransactionVoucherType.Other:
                     return "AND TRCODE = 1";
                 default: return string.Empty;
             }

@@ -87,7 +87,7 @@ namespace fenmeLia
                 // Only rows whose Status text equals the Saveable description are posted; other
                 // selected rows are skipped without a message. SelectedIndex keeps the grid row
                 // handle so results can be written back to the right row.
-                if (accountSummaryItem.Status == EnumHelper.GetDescription(DataStatus.Saveable))
+                if (accountSummaryItem.Status == EnumHelper.GetDescription(DataStatus.ReadyToRegister))
                 {
                     accountSummaryItem.SelectedIndex = selectedRowHandle;
                     accountSummaryItems.Add(accountSummaryItem);
@@ -501,12 +501,12 @@ namespace fenmeLia
         private async void ChangeSlipTypeButton_Click(object sender, EventArgs e)
         {
             // This button and RemittalOrEftSlipMenuItem both switch to EftOrVirment.
-            await ChangeSlipType(TransactionVoucherType.EftOrVirment);
+            await ChangeSlipType(TransactionVoucherType.HavaleEft);
         }
 
         private async void VirementSlipMenuItem_Click(object sender, EventArgs e)
         {
-            await ChangeSlipType(TransactionVoucherType.Virement);
+            await ChangeSlipType(TransactionVoucherType.Transfer);
         }
 
         private async void creditCardSlipSlipMenuItem_Click(object sender, EventArgs e)
@@ -516,12 +516,12 @@ namespace fenmeLia
 
         private async void RemittalOrEftSlipMenuItem_Click(object sender, EventArgs e)
         {
-            await ChangeSlipType(TransactionVoucherType.EftOrVirment);
+            await ChangeSlipType(TransactionVoucherType.HavaleEft);
         }
 
         private async void BankSlipMenuItem_Click(object sender, EventArgs e)
         {
-            await ChangeSlipType(TransactionVoucherType.BankDebitOrCreditSlip);
+            await ChangeSlipType(TransactionVoucherType.Other);
         }
 
         private async void CheckSlipMenuItem_Click(object sender, EventArgs e)

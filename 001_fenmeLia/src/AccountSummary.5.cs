@@ -32,7 +32,7 @@ namespace fenmeLia
         private async void SafeDepositSlipMenuItem_Click(object sender, EventArgs e)
         {
             // Switches the slip type to Note.
-            await ChangeSlipType(TransactionVoucherType.Note);
+            await ChangeSlipType(TransactionVoucherType.SafeDeposit);
         }
 
         private void SaveAsPdfButton_Click(object sender, EventArgs e)
@@ -155,7 +155,7 @@ namespace fenmeLia
             if (e.RowHandle < 0) return;
 
             var statusCellValue = gridView.GetRowCellValue(e.RowHandle, "Status")?.ToString();
-            if (statusCellValue == EnumHelper.GetDescription(DataStatus.AlreadyTransfer))
+            if (statusCellValue == EnumHelper.GetDescription(DataStatus.Saved))
             {
                 // Drawing unselects rows that were already transferred, so such rows never stay
                 // selected whatever the user clicks.
@@ -163,7 +163,7 @@ namespace fenmeLia
                 e.Appearance.ForeColor = Color.Gray;
                 e.Appearance.Font = new Font(grdAccountSummary.Font, FontStyle.Italic);
             }
-            else if (statusCellValue == EnumHelper.GetDescription(DataStatus.NotTransferred))
+            else if (statusCellValue == EnumHelper.GetDescription(DataStatus.MissingData))
             {
                 e.Appearance.ForeColor = Color.Red;
                 var missingField = gridView.GetRowCellValue(e.RowHandle, "MissingField").ToString();
@@ -231,7 +231,7 @@ namespace fenmeLia
 
             // Customer codes can be set only on Entry rows, and rows that already have an
             // ErpFicheNo are locked.
-            if (slipType != (int)TransactionVoucherType.Entry) return;
+            if (slipType != (int)TransactionVoucherType.HavaleEft) return;
 
             if (!string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString()))
                 return;
@@ -277,7 +277,7 @@ namespace fenmeLia
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
             // Rows that already have a fiche number, and Note rows, never take a bank code.
-            if (!string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString()) || slipType == (int)TransactionVoucherType.Note)
+            if (!string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString()) || slipType == (int)TransactionVoucherType.SafeDeposit)
                 return;
 
             if (e.Button.Kind == ButtonPredefines.Delete)
@@ -286,7 +286,7 @@ namespace fenmeLia
             {
                 // Delete still clears the bank code for these voucher types, but the lookup is
                 // refused for them.
-                if (new[] { (int)TransactionVoucherType.Export, (int)TransactionVoucherType.CheckDeposit, (int)TransactionVoucherType.CheckPayment, (int)TransactionVoucherType.Bsmv }.Contains(slipType)) return;
+                if (new[] { (int)TransactionVoucherType.Other, (int)TransactionVoucherType.Check, (int)TransactionVoucherType.Bill, (int)TransactionVoucherType.CreditCard }.Contains(slipType)) return;
 
                 var bankCode = ProcessHelper.GetErpBankCodeFromLookUp(_netHesCode, slipType);
                 if (!string.IsNullOrEmpty(bankCode))
@@ -305,8 +305,8 @@ namespace fenmeLia
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
             // Project, sales rep and ledger reference codes on cheque rows come from the selected
             // cheques. For that reason the manual lookups below are refused for those types.
-            if (slipType == (int)TransactionVoucherType.CheckDeposit ||
-                slipType == (int)TransactionVoucherType.CheckPayment) return;
+            if (slipType == (int)TransactionVoucherType.Check ||
+                slipType == (int)TransactionVoucherType.Bill) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("ProjectCode", string.Empty);
             else
@@ -326,8 +326,8 @@ namespace fenmeLia
         private void GetMuhRefCodeRepoItemButtonEdit_ButtonClick(object sender, ButtonPressedEventArgs e)
         {
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
-            if (slipType == (int)TransactionVoucherType.CheckDeposit ||
-                slipType == (int)TransactionVoucherType.CheckPayment) return;
+            if (slipType == (int)TransactionVoucherType.Check ||
+                slipType == (int)TransactionVoucherType.Bill) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("MuhRefCode", string.Empty);
             else
@@ -348,8 +348,8 @@ namespace fenmeLia
         private void GetPlasiyerCodeRepoItemButtonEdit_ButtonClick(object sender, ButtonPressedEventArgs e)
         {
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
-            if (slipType == (int)TransactionVoucherType.CheckDeposit ||
-                slipType == (int)TransactionVoucherType.CheckPayment) return;
+            if (slipType == (int)TransactionVoucherType.Check ||
+                slipType == (int)TransactionVoucherType.Bill) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("PlasiyerCode", string.Empty);
             else
@@ -371,14 +371,14 @@ namespace fenmeLia
         private void GetErpCheckBillNoRepoItemButtonEdit_ButtonClick(object sender, ButtonPressedEventArgs e)
         {
             var accountSummaryItem = (NetsisAccountSummaryData)gridView.GetRow(gridView.FocusedRowHandle);
-            if (accountSummaryItem.VoucherType != (int)TransactionVoucherType.CheckDeposit &&
-                accountSummaryItem.VoucherType != (int)TransactionVoucherType.CheckPayment) return;
+            if (accountSummaryItem.VoucherType != (int)TransactionVoucherType.Check &&
+                accountSummaryItem.VoucherType != (int)TransactionVoucherType.Bill) return;
 
             if (e.Button.Kind == ButtonPredefines.Delete)
             {
                 gridView.SetFocusedRowCellValue("ErpCheckBillNo", string.Empty);
                 // Clearing the cheque numbers also puts the row back to NotTransferred.
-                gridView.SetFocusedRowCellValue("Status", EnumHelper.GetDescription(DataStatus.NotTransferred));
+                gridView.SetFocusedRowCellValue("Status", EnumHelper.GetDescription(DataStatus.MissingData));
             }
             else
             {
@@ -446,7 +446,7 @@ namespace fenmeLia
             changeSlipTypeMenuItem.Enabled = gridView.SelectedRowsCount != 0;
             var enableMenu = !string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString())
                              && Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType")) !=
-                             (int)TransactionVoucherType.Note;
+                             (int)TransactionVoucherType.SafeDeposit;
             ficInceleToolStripMenuItem.Enabled = enableMenu;
             fisDegistirToolStripMenuItem.Enabled = enableMenu;
             // The receipt PDF item is shown only for these two bank ids.
@@ -458,7 +458,7 @@ namespace fenmeLia
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
             // Ledger account codes apply only to Export and Bsmv rows.
-            if (slipType != Convert.ToInt32(TransactionVoucherType.Export) && slipType != Convert.ToInt32(TransactionVoucherType.Bsmv)) return;
+            if (slipType != Convert.ToInt32(TransactionVoucherType.Other) && slipType != Convert.ToInt32(TransactionVoucherType.CreditCard)) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("AccountingCode", string.Empty);
             else
@@ -485,7 +485,7 @@ namespace fenmeLia
             {
                 // Delete clears the card number on any row, but the lookup runs only for Bsmv
                 // rows.
-                if (slipType == (int)TransactionVoucherType.Bsmv)
+                if (slipType == (int)TransactionVoucherType.CreditCard)
                 {
                     var slipNo = ProcessHelper.GetCreditCardNoFromLookUp();
 

@@ -35,7 +35,7 @@ namespace fenmeLia
             var voucherType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
             
             //TransactionAccounted
-            if (gridView.GetFocusedRowCellValue("Status")?.ToString() == EnumHelper.GetDescription(DataStatus.TransactionAccounted))
+            if (gridView.GetFocusedRowCellValue("Status")?.ToString() == EnumHelper.GetDescription(DataStatus.Saved))
                 e.Cancel = true;
 
             // Slip numbers can only be edited on voucher types 1, 2, 3 and 6; other types block

@@ -19,6 +19,12 @@ namespace fenmeLia
         /// This stays empty until InitializeScreen fills it with the matched ERP bank code.
         /// </summary>
         string _netHesCode = string.Empty;
+        /// <summary>
+        /// Set by a click on the grid outside its default state (the header check box); the next
+        /// SelectionChanged reads it, and count alternates between keeping and clearing the selection.
+        /// </summary>
+        bool IsHeaderClicked;
+        int count;
 
         public DevExpress.XtraGrid.GridControl grdAccountSummary;
         private DevExpress.XtraGrid.Views.Grid.GridView gridView;

@@ -22,7 +22,6 @@ using welriDor.Common.Models.Enums;
 using welriDor.Common.Utility;
 
 using fenmeLia.LogoApp;
-using fenmeLia.LogoApp.Enums;
 using fenmeLia.LogoApp.Models;
 using fenmeLia.Models;
 using fenmeLia.Process;
@@ -402,7 +401,7 @@ namespace fenmeLia.Process
             // The description match runs only for EFT and VIRMAN. It also runs when the IBAN,
             // account number or currency was missing and no query ran.
             if (string.IsNullOrEmpty(code) &&
-                (voucherType == TransactionVoucherType.EFT || voucherType == TransactionVoucherType.VIRMAN))
+                (voucherType == TransactionVoucherType.HavaleEft || voucherType == TransactionVoucherType.Transfer))
             {
                 code = GetErpBankCodeFromErpByDescription(description, voucherType, openNetHesCode);
             }
@@ -531,10 +530,10 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
         }
 
@@ -649,7 +648,7 @@ namespace fenmeLia.Process
                 }
             }
 
-            if (string.IsNullOrEmpty(code) && voucherType == TransactionVoucherType.EFT)
+            if (string.IsNullOrEmpty(code) && voucherType == TransactionVoucherType.HavaleEft)
             {
                 code = GetErpCustomerCodeFromErpByDescription(description);
             }
@@ -712,9 +711,9 @@ namespace fenmeLia.Process
             // UniqueId. The listed types read the document number straight from TBLBNKHESTRA.
             var query =
                 "SELECT REFERANSNO FROM TBLBNKLOGTRA logtra INNER JOIN TBLBNKHESTRA hestra ON logtra.ENTEGREFKEY = hestra.ENTEGREFKEY WHERE hestra.YEDEK15=@uniqueId";
-            if (voucherType == (int)TransactionVoucherType.KAPORA_TRANSFER ||
-                voucherType == (int)TransactionVoucherType.HAVALE_EFT_ODEME ||
-                voucherType == (int)TransactionVoucherType.MAAS_ODEMESI)
+            if (voucherType == (int)TransactionVoucherType.Other ||
+                voucherType == (int)TransactionVoucherType.SafeDeposit ||
+                voucherType == (int)TransactionVoucherType.CreditCard)
             {
                 query = "SELECT TOP 1 BELGENO AS REFERANSNO FROM TBLBNKHESTRA WHERE YEDEK15=@uniqueId";
             }
@@ -1232,10 +1231,10 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
         }
 
@@ -1320,10 +1319,10 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
         }
 
@@ -1550,11 +1549,11 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(dekont);
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(dekont)) Marshal.ReleaseComObject(dekont);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
 
             return resultMessage;
@@ -1578,12 +1577,12 @@ namespace fenmeLia.Process
                 // The default is a customer transfer with ErpCustomerCode as counterpart. VIRMAN,
                 // and EFT with an ERP bank code, switch to a bank type whose counterpart is
                 // ErpBankCode.
-                if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.VIRMAN)
+                if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Transfer)
                 {
                     tBankaHavaleEftTip = TBankaHavaleEftTip.tbVirman;
                     tCariKodu = accountSummaryItem.ErpBankCode;
                 }
-                if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.EFT &&
+                if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.HavaleEft &&
                     !string.IsNullOrEmpty(accountSummaryItem.ErpBankCode))
                 {
                     tBankaHavaleEftTip = TBankaHavaleEftTip.tbBankaHvl;
@@ -1768,11 +1767,11 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(bankavirman);
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(bankavirman)) Marshal.ReleaseComObject(bankavirman);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
 
             return resultMessage;
@@ -1856,7 +1855,7 @@ namespace fenmeLia.Process
                     var voucherTypeDetailNo = 1;
                     var voucherTypeDetail =
                         NetOpenX50.TCekSenType.csMCEK;
-                    if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.CEK)
+                    if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check)
                     {
                         // "A" selects csMCEK or csMSEN, and any other side selects csBCEK or
                         // csBSEN. The payment call further down follows from this choice.
@@ -1872,7 +1871,7 @@ namespace fenmeLia.Process
                         voucherTypeDetailNo = voucherTypeDetail == NetOpenX50.TCekSenType.csMCEK ? 1 : 2;
                     }
 
-                    if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.SENET)
+                    if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill)
                     {
                         voucherTypeDetail =
                             accountSummaryItem.DebitOrCredit == "A"
@@ -1956,11 +1955,11 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(dekCekSen);
-                Marshal.ReleaseComObject(rs);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(dekCekSen)) Marshal.ReleaseComObject(dekCekSen);
+                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
 
             return resultMessage;
@@ -2074,10 +2073,10 @@ namespace fenmeLia.Process
             }
             finally
             {
-                Marshal.ReleaseComObject(kasa);
-                Marshal.ReleaseComObject(sirket);
+                if (Marshal.IsComObject(kasa)) Marshal.ReleaseComObject(kasa);
+                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
-                Marshal.ReleaseComObject(netsis);
+                if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
 
             return resultMessage;
@@ -2724,12 +2723,12 @@ namespace fenmeLia.Process
                 "SELECT dbo.TRK(logtra.ACIKLAMA) as ACIKLAMA FROM TBLBNKLOGTRA logtra INNER JOIN TBLBNKHESTRA hestra ON logtra.ENTEGREFKEY = hestra.ENTEGREFKEY WHERE hestra.YEDEK15=@uniqueId";
             // KAPORA_TRANSFER and MAAS_ODEMESI read the dekont line's ACIKLAMA1. HAVALE_EFT_ODEME
             // reads ACIKLAMA from the movement itself.
-            if (voucherType == (int)TransactionVoucherType.KAPORA_TRANSFER ||
-                voucherType == (int)TransactionVoucherType.MAAS_ODEMESI)
+            if (voucherType == (int)TransactionVoucherType.Other ||
+                voucherType == (int)TransactionVoucherType.CreditCard)
             {
                 query = "SELECT dbo.TRK(ACIKLAMA1) AS ACIKLAMA FROM TBLDEKOTRA dekotra INNER JOIN TBLBNKHESTRA hestra ON dekotra.ENTEGREFKEY = hestra.ENTEGREFKEY WHERE hestra.YEDEK15=@uniqueId";
             }
-            else if (voucherType == (int)TransactionVoucherType.HAVALE_EFT_ODEME)
+            else if (voucherType == (int)TransactionVoucherType.SafeDeposit)
             {
                 query = "SELECT dbo.TRK(ACIKLAMA) AS ACIKLAMA FROM TBLBNKHESTRA WHERE YEDEK15=@uniqueId";
             }
@@ -2858,7 +2857,7 @@ namespace fenmeLia.Process
                 if (BnkHesSabits != null && BnkHesSabits.Count > 0)
                 {
                     var bnkHesSabitDetails = new List<BnkHesSabitDetail>();
-                    if (voucherType == TransactionVoucherType.EFT)
+                    if (voucherType == TransactionVoucherType.HavaleEft)
                     {
                         // EFT matches an account with a different TCMB code whose IBAN appears in
                         // the description with spaces removed. It also matches any account whose
@@ -2875,7 +2874,7 @@ namespace fenmeLia.Process
                                 )
                                         .ToList();
                     }
-                    else if (voucherType == TransactionVoucherType.VIRMAN)
+                    else if (voucherType == TransactionVoucherType.Transfer)
                     {
                         // VIRMAN needs the same TCMB code and an account other than
                         // openNetHesCode. The account number is compared exactly as stored.
