@@ -19,6 +19,7 @@ using welriDor.Common;
 using welriDor.Common.ExternalTables;
 using welriDor.Common.Models;
 using welriDor.Common.Models.Enums;
+using welriDor.Common.Services.Ubai.Results;
 using welriDor.Common.Utility;
 
 using fenmeLia.LogoApp;

@@ -110,6 +110,7 @@ namespace NAF.Dialog
             Controls.Add(buttons);
             AcceptButton = ok;
             CancelButton = cancel;
+            ActiveControl = _filter;
         }
 
         private void ApplyFilter()
