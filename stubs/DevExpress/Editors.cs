@@ -168,7 +168,7 @@ namespace DevExpress.XtraEditors
     public class DateEdit : BaseEdit
     {
         readonly TextBox _box = new TextBox { Dock = DockStyle.Fill };
-        readonly Button _drop = new Button { Dock = DockStyle.Right, Width = 20, Text = "▾", FlatStyle = FlatStyle.Flat };
+        readonly Button _drop = new Button { Dock = DockStyle.Right, Width = 20, FlatStyle = FlatStyle.Flat };
 
         public DateEdit()
         {
@@ -177,6 +177,7 @@ namespace DevExpress.XtraEditors
             _box.Validated += (s, e) => ParseBox();
             _box.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) ParseBox(); };
             _drop.Click += (s, e) => ShowCalendar();
+            _drop.Paint += (s, e) => DevExpress.Utils.Paint.XPaint.DrawEditorButton(e.Graphics, _drop.ClientRectangle, ButtonPredefines.DropDown);
         }
 
         public RepositoryItemDateEdit Properties { get; } = new RepositoryItemDateEdit();

@@ -45,17 +45,15 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     }
 
     /// <summary>Base of the rules a project writes itself: override Validate.</summary>
-    public abstract class ValidationRule : ValidationRuleBase
-    {
-        public object Value1 { get; set; }
-        public object Value2 { get; set; }
-    }
+    public abstract class ValidationRule : ValidationRuleBase { }
 
     public class ConditionValidationRule : ValidationRule
     {
         public ConditionValidationRule() { }
         public ConditionValidationRule(ConditionOperator op, object value1) { ConditionOperator = op; Value1 = value1; }
         public ConditionOperator ConditionOperator { get; set; }
+        public object Value1 { get; set; }
+        public object Value2 { get; set; }
 
         public override bool Validate(Control control, object value)
         {

@@ -63,7 +63,7 @@ namespace NetOpenX50
                         ("TARIH", line.Tarih), ("VALOR_GUN", line.ValorGun), ("VALOR_TRH", line.ValorTrh),
                         ("TUTAR", line.Tutar), ("DOVTIP", line.DOVTIP), ("DOVTUT", line.DOVTUT), ("DOVTL", line.DovTL),
                         ("PLASIYER", line.Plasiyer), ("PROJE_KODU", line.Proje_Kodu), ("REFERANS", line.Referans),
-                        ("ACIKLAMA1", line.Aciklama1), ("ACIKLAMA2", line.Aciklama2), ("SUBE_KODU", sirket.Branch));
+                        ("ACIKLAMA1", line.Aciklama1), ("ACIKLAMA2", line.Aciklama2));
 
                     if (line.C_M == "B")
                         Db.Insert(conn, "TBLBNKHESTRA",

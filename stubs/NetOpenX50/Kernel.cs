@@ -17,17 +17,15 @@ namespace NetOpenX50
     /// <summary>Values tie to the tables: csMCEK is TBLMCEK, csBSEN is TBLBSEN.</summary>
     public enum TCekSenType { csMCEK = 0, csMSEN = 1, csBCEK = 2, csBSEN = 3 }
 
-    /// <summary>An open company: where its database is and who works in which branch.</summary>
+    /// <summary>An open company: where its database is and the branch worked in.</summary>
     public class Sirket
     {
         internal readonly string Connection;
-        internal readonly string User;
         internal readonly int Branch;
 
-        internal Sirket(string connection, string user, int branch)
+        internal Sirket(string connection, int branch)
         {
             Connection = connection;
-            User = user;
             Branch = branch;
         }
     }
@@ -47,7 +45,7 @@ namespace NetOpenX50
             if (string.IsNullOrEmpty(connection))
                 throw new InvalidOperationException("NETOPENX50_CONNECTION tanımlı değil: ERP veritabanı bulunamadı.");
 
-            var sirket = new Sirket(connection, netsisUser, branch);
+            var sirket = new Sirket(connection, branch);
             // Opening the company fails here, not at the first posting, when the database is away.
             using (Db.Open(sirket)) { }
             return sirket;

@@ -1200,7 +1200,7 @@ namespace fenmeLia.Process
                 rs.Ac(query);
 
                 var cariKod = string.Empty;
-                var canAdd = false;
+                var canAdd = true;
                 while (!rs.EOF)
                 {
                     canAdd = true;
