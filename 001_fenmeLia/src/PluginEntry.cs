@@ -20,7 +20,7 @@ namespace fenmeLia
     {
         public static Form Run(string netsisTrustedUpkey)
         {
-            var settings = AppSettings.Load(Path.Combine(Path.GetDirectoryName(typeof(PluginEntry).Assembly.Location), "fenmeLia.settings.json"));
+            var settings = AppSettings.Load(Path.Combine(Path.GetDirectoryName(new Uri(typeof(PluginEntry).Assembly.CodeBase).LocalPath), "fenmeLia.settings.json"));
             ProcessHelper.AppSettings = settings;
             ProcessHelper.Log = new Log(Path.Combine(Path.GetTempPath(), "welriDor", "fenmeLia.log"));
             ProcessHelper.VoucherTypeTable = new VoucherType(settings.DbInfo.Connection);

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid.Views.Grid;
 using fenmeLia.Models;
 using fenmeLia.Process;
@@ -59,6 +61,21 @@ namespace fenmeLia.Tests
             }
         }
 
+        /// <summary>
+        /// Closes the newest notification window and returns its message.
+        /// </summary>
+        public static string Notification()
+        {
+            Until(() => Application.OpenForms["NotificationScreen"] != null, "a notification");
+            return Call(() =>
+            {
+                var form = Application.OpenForms["NotificationScreen"];
+                var text = form.Controls.OfType<Label>().First().Text;
+                form.Close();
+                return text;
+            });
+        }
+
         public static T Dialog<T>(Func<T, bool> which = null) where T : Form
         {
             T form = null;
@@ -90,22 +107,37 @@ namespace fenmeLia.Tests
         public readonly ErpServer Erp;
         public readonly BankServer Bank;
         public AccountSummary Form;
+        private readonly string settingsFile;
+        private readonly string shippedSettings;
 
         public Window(bool erpFlagsOff = false, Action<JObject> settings = null)
         {
             Environment.SetEnvironmentVariable("ERPDB_FLAGS", erpFlagsOff ? "off" : null);
             Erp = new ErpServer();
             Bank = new BankServer();
-            var dir = Path.GetDirectoryName(typeof(AccountSummary).Assembly.Location);
-            var json = JObject.Parse(File.ReadAllText(Path.Combine(dir, "fenmeLia.settings.json")));
+            var dir = Path.GetDirectoryName(new Uri(typeof(AccountSummary).Assembly.CodeBase).LocalPath);
+            var root = new DirectoryInfo(dir);
+            while (root.GetFiles("fenmeLia.slnx").Length == 0)
+                root = root.Parent;
+            var json = JObject.Parse(File.ReadAllText(Path.Combine(root.FullName, "001_fenmeLia", "fenmeLia.settings.json")));
             json["LoginSettings"]["Connection"] = Bank.BaseUrl;
             json["DbInfo"]["Connection"] = Erp.ConnectionString;
             settings?.Invoke(json);
-            File.WriteAllText(Path.Combine(dir, "fenmeLia.settings.json"), json.ToString());
+            settingsFile = Path.Combine(dir, "fenmeLia.settings.json");
+            shippedSettings = File.ReadAllText(settingsFile);
+            File.WriteAllText(settingsFile, json.ToString());
             Environment.SetEnvironmentVariable("NETOPENX50_CONNECTION", Erp.ConnectionString);
             ProcessHelper.IsFirstAttempt = true;
             ProcessHelper.AccessToken = string.Empty;
 
+            Open();
+        }
+
+        /// <summary>
+        /// Starts the plug-in as the host does and waits until its window has loaded its rows.
+        /// </summary>
+        public void Open()
+        {
             Form = Ui.Call(() =>
             {
                 var form = (AccountSummary)PluginEntry.Run("test-upkey");
@@ -129,6 +161,54 @@ namespace fenmeLia.Tests
         public int Handle(Func<NetsisAccountSummaryData, bool> which) =>
             Rows.FindIndex(r => which(r));
 
+        /// <summary>
+        /// Sets the date range (days back from today) and presses "Listele", then waits for the rows.
+        /// </summary>
+        public void List(int daysBack, int endDaysBack = 0)
+        {
+            var source = Ui.Call(() =>
+            {
+                Field<DevExpress.XtraEditors.DateEdit>("dtStart").DateTime = DateTime.Today.AddDays(-daysBack);
+                Field<DevExpress.XtraEditors.DateEdit>("dtEnd").DateTime = DateTime.Today.AddDays(-endDaysBack);
+                return Field<DevExpress.XtraGrid.GridControl>("grdAccountSummary").DataSource;
+            });
+            Click("getDataButton");
+            Ui.Until(() => Field<DevExpress.XtraGrid.GridControl>("grdAccountSummary").DataSource != source && Application.OpenForms["LoadingScreen"] == null, "the listed rows");
+        }
+
+        public NetsisAccountSummaryData Row(string uniqueId) => Rows.Single(r => r.UniqueId == uniqueId);
+
+        public int Handle(string uniqueId) => Handle(r => r.UniqueId == uniqueId);
+
+        /// <summary>
+        /// Leaves exactly the given rows selected, as ticking their boxes does.
+        /// </summary>
+        public void Select(params string[] uniqueIds) => Ui.Call(() =>
+        {
+            Grid.ClearSelection();
+            foreach (var id in uniqueIds)
+                Grid.SelectRow(Handle(id));
+        });
+
+        /// <summary>
+        /// Presses a button of a code cell's editor; a lookup it opens picks the row whose first
+        /// field is the given code.
+        /// </summary>
+        public void Press(string uniqueId, string field, ButtonPredefines kind, string pick = null)
+        {
+            NAF.Dialog.NetsisLookUpDialog.AutoPick = table => table.Rows.Cast<System.Data.DataRow>().ToList().FindIndex(r => r[0].ToString() == pick);
+            var handle = Handle(uniqueId);
+            Ui.Post(() =>
+            {
+                Grid.FocusedRowHandle = handle;
+                Grid.FocusedColumn = Grid.Columns[field];
+                Grid.ShowEditor();
+                var editor = Grid.ActiveEditor as ButtonEdit;
+                editor?.PerformClick(editor.Properties.Buttons.First(b => b.Kind == kind));
+            });
+            Ui.Call(() => { });
+        }
+
         public void Click(string button) => Ui.Post(() => Field<Button>(button).PerformClick());
 
         public void Menu(string item) => Ui.Post(() => Field<ToolStripMenuItem>(item).PerformClick());
@@ -138,6 +218,7 @@ namespace fenmeLia.Tests
             Ui.Call(() => { if (!Form.IsDisposed) Form.Close(); });
             Bank.Dispose();
             Erp.Dispose();
+            File.WriteAllText(settingsFile, shippedSettings);
         }
     }
 }
