@@ -16,6 +16,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace System.Runtime.CompilerServices
+{
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
 namespace fenmeLia.Tests
 {
     /// <summary>
@@ -40,6 +47,13 @@ namespace fenmeLia.Tests
             ready.Wait();
             return control;
         });
+
+        /// <summary>
+        /// WinForms under Mono binds its synchronization context to the thread that first
+        /// creates a control, so the UI thread starts before any test can touch a window.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Start() => Loop.Value.GetType();
 
         public static T Call<T>(Func<T> func) => (T)Loop.Value.Invoke(func);
 
@@ -73,6 +87,19 @@ namespace fenmeLia.Tests
                 var text = form.Controls.OfType<Label>().First().Text;
                 form.Close();
                 return text;
+            });
+        }
+
+        /// <summary>
+        /// Types the file name into the open save dialog and presses Save.
+        /// </summary>
+        public static void SaveAs(string path)
+        {
+            var dialog = Dialog<Form>(f => f.GetType().Name == "DialogForm");
+            Call(() =>
+            {
+                dialog.Controls.OfType<ComboBox>().Single(c => c.Text == "" && c.GetType() == typeof(ComboBox)).Text = path;
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
             });
         }
 

@@ -351,6 +351,35 @@ namespace fenmeLia.Tests
         }
 
         [Fact]
+        public void ExportWritesThePdfAndTheExcelFileChosenInTheSaveDialog()
+        {
+            var pdf = Path.Combine(Path.GetTempPath(), "fenmeLia-export.pdf");
+            var xlsx = Path.ChangeExtension(pdf, "xlsx");
+            File.Delete(pdf);
+            File.Delete(xlsx);
+            using (var window = new Window())
+            {
+                window.List(89);
+                window.Click("saveAsPdfButton");
+                Ui.SaveAs(pdf);
+                Ui.Until(() => File.Exists(pdf), "the PDF");
+                var page = PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Pages[0];
+                Assert.True(page.Width.Point > page.Height.Point);
+
+                window.Click("saveAsExcelButton");
+                Ui.SaveAs(xlsx);
+                Ui.Until(() => File.Exists(xlsx), "the workbook");
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(xlsx))
+                using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+                {
+                    var xml = sheet.ReadToEnd();
+                    Assert.All(window.Rows, r => Assert.Contains(r.Description, xml));
+                    Assert.Contains(DateTime.Today.AddDays(-89).ToString("dd.MM.yyyy"), xml);
+                }
+            }
+        }
+
+        [Fact]
         public void ClosingStoresTheGroupingChoiceAndTheNextStartShowsIt()
         {
             using (var window = new Window())
