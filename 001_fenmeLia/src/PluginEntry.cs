@@ -39,14 +39,15 @@ namespace fenmeLia
                 TenantId = account.TenantId
             };
 
-            // The service calls run before any window exists, away from the UI thread.
+            // The loading screen is the first window, so WinForms belongs to the host's thread;
+            // the service calls run away from it.
+            ProcessHelper.LoadingScreen.ShowScreen();
             var response = Task.Run(async () =>
             {
                 await ProcessHelper.GetTokenAsync();
                 return await ProcessHelper.GetBankAccountTransactionsAsync(request);
             }).GetAwaiter().GetResult();
 
-            ProcessHelper.LoadingScreen.ShowScreen();
             return new AccountSummary(request, response, account, settings.Accounts);
         }
     }

@@ -80,10 +80,10 @@ namespace fenmeLia.Tests
         /// </summary>
         public static string Notification()
         {
-            Until(() => Application.OpenForms["NotificationScreen"] != null, "a notification");
+            Form form = null;
+            Until(() => (form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Name == "NotificationScreen" && !f.InvokeRequired)) != null, "a notification");
             return Call(() =>
             {
-                var form = Application.OpenForms["NotificationScreen"];
                 var text = form.Controls.OfType<Label>().First().Text;
                 form.Close();
                 return text;

@@ -231,9 +231,10 @@ namespace fenmeLia.Tests
         private static void Pick(Window window, string uniqueId, string checkBillNo)
         {
             window.Press(uniqueId, "ErpCheckBillNo", ButtonPredefines.Ellipsis);
-            var form = Ui.Dialog<CheckBillForm>();
+            var form = Ui.Dialog<CheckBillForm>(f => f.Tag == null);
             Ui.Call(() =>
             {
+                form.Tag = "picked";
                 var list = (CheckedListBox)form.Controls.Find("checkBillListBox", true)[0];
                 list.SetItemChecked(list.Items.Cast<string>().ToList().FindIndex(i => i.StartsWith(checkBillNo)), true);
                 form.Controls.OfType<Button>().Single().PerformClick();
