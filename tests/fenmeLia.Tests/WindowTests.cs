@@ -217,7 +217,8 @@ namespace fenmeLia.Tests
 
                 Pick(window, "TX1009", "MC0002");
                 Assert.Equal("Hareket tutarı ile Çek/Senet tutarı uyuşmamaktadır.", Ui.Answer());
-                Pick(window, "TX1009", "MC0001");
+                var picker = Pick(window, "TX1009", "MC0001");
+                Ui.Until(() => picker.IsDisposed, "the picked cheque");
                 var row = window.Row("TX1009");
                 Assert.Equal(("MC0001", "PRJ01", "P01", "R01", Ready), (row.ErpCheckBillNo, row.ProjectCode, row.PlasiyerCode, row.MuhRefCode, row.Status));
 
@@ -228,7 +229,7 @@ namespace fenmeLia.Tests
             }
         }
 
-        private static void Pick(Window window, string uniqueId, string checkBillNo)
+        private static CheckBillForm Pick(Window window, string uniqueId, string checkBillNo)
         {
             window.Press(uniqueId, "ErpCheckBillNo", ButtonPredefines.Ellipsis);
             var form = Ui.Dialog<CheckBillForm>(f => f.Tag == null);
@@ -239,6 +240,7 @@ namespace fenmeLia.Tests
                 list.SetItemChecked(list.Items.Cast<string>().ToList().FindIndex(i => i.StartsWith(checkBillNo)), true);
                 form.Controls.OfType<Button>().Single().PerformClick();
             });
+            return form;
         }
 
         [Fact]
