@@ -127,7 +127,8 @@ namespace BankService
             });
 
             await app.StartAsync();
-            Console.WriteLine("BANKSERVICE listening on http://127.0.0.1:" + port);
+            // With port 0 the server takes a free one; its address says which.
+            Console.WriteLine("BANKSERVICE listening on " + app.Urls.First());
             await app.WaitForShutdownAsync();
         }
 

@@ -143,10 +143,7 @@ namespace fenmeLia.Tests
             Erp = new ErpServer();
             Bank = new BankServer();
             var dir = Path.GetDirectoryName(new Uri(typeof(AccountSummary).Assembly.CodeBase).LocalPath);
-            var root = new DirectoryInfo(dir);
-            while (root.GetFiles("fenmeLia.slnx").Length == 0)
-                root = root.Parent;
-            var json = JObject.Parse(File.ReadAllText(Path.Combine(root.FullName, "001_fenmeLia", "fenmeLia.settings.json")));
+            var json = JObject.Parse(File.ReadAllText(Path.Combine(StandIn.Root.FullName, "001_fenmeLia", "fenmeLia.settings.json")));
             json["LoginSettings"]["Connection"] = Bank.BaseUrl;
             json["DbInfo"]["Connection"] = Erp.ConnectionString;
             settings?.Invoke(json);
