@@ -1,4 +1,4 @@
--- Stand-in for the ERP's (Netsis) company database: the tables and views the plug-in and the
+-- Stand-in for the ERP's company database: the tables and views the plug-in and the
 -- NetOpenX50 stand-in name, with the columns they read or write. Plain SQL that the ERP database
 -- stand-in runs on SQLite at start. Dates are DATETIME columns stored as 'yyyy-MM-dd HH:mm:ss'.
 

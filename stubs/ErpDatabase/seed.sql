@@ -1,4 +1,4 @@
--- Stand-in for the ERP's (Netsis) company database: the demo firm's data (listed in README-data.md).
+-- Stand-in for the ERP's company database: the demo firm's data (listed in README-data.md).
 -- SQLite SQL; dates are relative to the day the server starts.
 INSERT INTO TBLSUBELER VALUES (0, 1, 'MERKEZ'), (1, 1, 'IZMIR SUBE');
 INSERT INTO TBLPARAM VALUES (-1, 'E', 'E');
