@@ -32,7 +32,7 @@ namespace fenmeLia
 
             slipTypeComboBox = new ComboBox { Name = "slipTypeComboBox", DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
             slipTypeComboBox.Items.AddRange(SlipTypes.Select(t => (object)t.GetDescription()).ToArray());
-            slipTypeComboBox.SelectedIndex = System.Array.IndexOf(SlipTypes, slipType) < 0 ? 0 : System.Array.IndexOf(SlipTypes, slipType);
+            slipTypeComboBox.SelectedIndex = System.Math.Max(0, System.Array.IndexOf(SlipTypes, slipType));
 
             var panel = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             panel.Controls.Add(new Button { Text = "Vazgeç", DialogResult = DialogResult.No });

@@ -88,10 +88,9 @@ namespace fenmeLia.Tests
     /// </summary>
     public sealed class ErpServer : StandIn
     {
-        private static readonly string NextFile = Path.Combine(Path.GetTempPath(), "erpdb-test-{0}.db");
         private readonly string _dbFile;
 
-        public ErpServer() : this(string.Format(NextFile, Guid.NewGuid().ToString("N")))
+        public ErpServer() : this(Path.Combine(Path.GetTempPath(), $"erpdb-test-{Guid.NewGuid():N}.db"))
         {
         }
 
