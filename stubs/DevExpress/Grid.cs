@@ -1,6 +1,6 @@
 // Stand-in for DevExpress's XtraGrid (GridControl, GridView, GridColumn and their options and
 // events), drawn by a WinForms DataGridView. Own code. Row handles are the indexes of the bound
-// list's rows in display order; cell values are read and written through the row object's
+// list's rows in display order (SortInfo's order); cell values are read and written through the row object's
 // property named by the column's FieldName.
 using System;
 using System.Collections;
@@ -309,9 +309,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? _rows[rowHandle] : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
 
-        public object GetRowCellValue(int rowHandle, string fieldName)
+        public object GetRowCellValue(int rowHandle, string fieldName) => ValueOf(GetRow(rowHandle), fieldName);
+
+        static object ValueOf(object row, string fieldName)
         {
-            var row = GetRow(rowHandle);
             var pd = row == null ? null : TypeDescriptor.GetProperties(row)[fieldName ?? ""];
             return pd?.GetValue(row);
         }
@@ -564,8 +565,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         void LoadRows()
         {
             if (_watched != null) _watched.ListChanged -= OnListChanged;
-            _rows = ResolveList(GridControl?.DataSource);
-            _watched = _rows as IBindingList;
+            var source = ResolveList(GridControl?.DataSource);
+            _rows = Sorted(source);
+            _watched = source as IBindingList;
             if (_watched != null) _watched.ListChanged += OnListChanged;
             bool hadSelection = _selected.Count > 0;
             _selected.Clear();
@@ -594,9 +596,23 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (hadSelection) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle));
         }
 
+        /// <summary>The rows in SortInfo order; the source itself when nothing sorts it.</summary>
+        IList Sorted(IList source)
+        {
+            var sorts = SortInfo.Where(s => s.Column != null && s.SortOrder != ColumnSortOrder.None).ToList();
+            if (sorts.Count == 0) return source;
+            var rows = source.Cast<object>().OrderBy(r => 0);
+            foreach (var s in sorts)
+            {
+                var field = s.Column.FieldName;
+                rows = s.SortOrder == ColumnSortOrder.Descending ? rows.ThenByDescending(r => ValueOf(r, field)) : rows.ThenBy(r => ValueOf(r, field));
+            }
+            return rows.ToList();
+        }
+
         void OnListChanged(object sender, ListChangedEventArgs e)
         {
-            if (e.ListChangedType == ListChangedType.ItemChanged && e.NewIndex >= 0) RefreshRow(e.NewIndex);
+            if (e.ListChangedType == ListChangedType.ItemChanged && e.NewIndex >= 0) RefreshRow(_rows.IndexOf(((IList)sender)[e.NewIndex]));
             else if (e.ListChangedType != ListChangedType.PropertyDescriptorChanged) LoadRows();
         }
 

@@ -27,13 +27,13 @@ namespace fenmeLia.Tests
         private static readonly string Saved = DataStatus.Saved.GetDescription();
 
         [Fact]
-        public void OpeningShowsTheFirstAccountsRowsNewestFirstWithTheirStatus()
+        public void OpeningShowsTheFirstAccountsRowsOldestFirstWithTheirStatus()
         {
             using (var window = new Window())
             {
                 var rows = window.Rows;
                 Assert.NotEmpty(rows);
-                Assert.Equal(rows.OrderByDescending(r => r.Date).Select(r => r.UniqueId), rows.Select(r => r.UniqueId));
+                Assert.Equal(rows.OrderBy(r => r.Date).ThenBy(r => r.UniqueId).Select(r => r.UniqueId), rows.Select(r => r.UniqueId));
                 Assert.All(rows, r => Assert.Contains(r.Status, new[] { Ready, Missing, Saved }));
                 Assert.True(rows.Min(r => r.Date) >= new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1));
                 var selected = Ui.Call(() => window.Grid.GetSelectedRows());
@@ -70,7 +70,7 @@ namespace fenmeLia.Tests
                 Ui.Call(() => window.Field<ComboBox>("bankSelectorComboBox").SelectedItem = "Akbank");
                 Assert.Equal(new[] { "TR560004600000000087654321" }, Ui.Call(() => ((List<string>)window.Field<ComboBox>("accountSelectorComboBox").DataSource).ToArray()));
                 window.List(10);
-                Assert.Equal(new[] { "TX2001", "TX2002", "TX2003", "TX2004" }, window.Rows.Select(r => r.UniqueId));
+                Assert.Equal(new[] { "TX2004", "TX2003", "TX2002", "TX2001" }, window.Rows.Select(r => r.UniqueId));
             }
         }
 

@@ -5,6 +5,9 @@ namespace NAF.Plugin.UI
 {
     public class LogoBaseForm : Form
     {
+        /// <summary>The host keeps a margin of 5 (left, right, bottom) and 26 (top) around a plug-in's content.</summary>
+        public LogoBaseForm() { Padding = new Padding(5, 26, 5, 5); }
+
         /// <summary>The caption the host shows for the plug-in window; sets the form's Text.</summary>
         public string FormCaption
         {
