@@ -118,7 +118,7 @@ namespace fenmeLia
                     }
                     if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
                     {
-                        // Detail codes: roll-over credit 1, debit 2; ciro credit 3, debit 4. Both
+                        // Detail codes: Check credit 1, debit 2; Bill credit 3, debit 4. Both
                         // "Credit" and "Alacak" count as the credit side.
                         int voucherTypeDetail = 1;
                         if (voucherType == (int)TransactionVoucherType.Check)
@@ -157,8 +157,8 @@ namespace fenmeLia
                     if (voucherType == (int)TransactionVoucherType.HavaleEft || voucherType == (int)TransactionVoucherType.Transfer)
                     {
                         erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(x.OppositeIban, x.OppositeAccountNumber, x.CurrencyCode, x.Description, (TransactionVoucherType)voucherType, _netHesCode);
-                        // EFT rows drop any customer code matched from the slip setting, because
-                        // an EFT is completed by its bank code alone.
+                        // Transfer rows drop any customer code matched from the slip setting, because
+                        // a Transfer is completed by its bank code alone.
                         erpCustomerCode = string.Empty;
                     }
                     if (voucherType == (int)TransactionVoucherType.HavaleEft)

@@ -99,7 +99,7 @@ namespace fenmeLia
             }
         }
         /// <summary>
-        /// Handles both CheckBill and Bill. The row's Type picks the TCekSenType used to search for
+        /// Handles both Check and Bill. The row's Type picks the TCekSenType used to search for
         /// matching checks or bills.
         /// </summary>
         private void ChangeSlipTypeToCheckBill(List<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers, TransactionVoucherType voucherType)
@@ -110,7 +110,7 @@ namespace fenmeLia
                 account.HasVoucherTypeChanged = true;
                 account.VoucherType = (int)voucherType;
 
-                // csMCEK only survives when voucherType is neither CheckBill nor Bill.
+                // csMCEK only survives when voucherType is neither Check nor Bill.
                 TCekSenType cekSenType = TCekSenType.csMCEK;
                 if (voucherType == TransactionVoucherType.Check)
                 {
@@ -195,7 +195,7 @@ namespace fenmeLia
                 account.ErpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(_accountInfo.Iban,
                 _accountInfo.AccountNo, _accountInfo.Currency, account.Description, TransactionVoucherType.SafeDeposit, _netHesCode);
 
-                // Uses the first SlipSettings entry for SafetyCardInput. Without one,
+                // Uses the first SlipSettings entry for SafeDeposit. Without one,
                 // ErpSafeDepositCode keeps whatever value the account already held, and Status is
                 // decided from that.
                 SlipSettings slipSetting = _firmSettings.SlipSettings.Where(f => f.TransactionVoucherType == (int)TransactionVoucherType.SafeDeposit).FirstOrDefault();
@@ -340,7 +340,7 @@ namespace fenmeLia
                     count++;
                 }
 
-                // Both flags are false for every type except CreditCardInput when the list is
+                // Both flags are false for every type except CreditCard when the list is
                 // non-empty. With an empty list both are true, since 0 == 0.
                 bool isAllCredit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard && x.DebitOrCredit == "B").Count == accountSummaryData.Count;
                 bool isAllDebit = accountSummaryData.FindAll(x => changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard && x.DebitOrCredit == "A").Count == accountSummaryData.Count;

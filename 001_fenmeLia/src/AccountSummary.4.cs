@@ -84,7 +84,7 @@ namespace fenmeLia
             foreach (var selectedRowHandle in gridView.GetSelectedRows())
             {
                 var accountSummaryItem = (NetsisAccountSummaryData)gridView.GetRow(selectedRowHandle);
-                // Only rows whose Status text equals the Saveable description are posted; other
+                // Only rows whose Status text equals the ReadyToRegister description are posted; other
                 // selected rows are skipped without a message. SelectedIndex keeps the grid row
                 // handle so results can be written back to the right row.
                 if (accountSummaryItem.Status == EnumHelper.GetDescription(DataStatus.ReadyToRegister))
@@ -500,7 +500,7 @@ namespace fenmeLia
 
         private async void ChangeSlipTypeButton_Click(object sender, EventArgs e)
         {
-            // This button and RemittalOrEftSlipMenuItem both switch to EftOrVirment.
+            // This button and RemittalOrEftSlipMenuItem both switch to HavaleEft.
             await ChangeSlipType(TransactionVoucherType.HavaleEft);
         }
 

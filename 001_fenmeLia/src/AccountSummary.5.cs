@@ -31,7 +31,7 @@ namespace fenmeLia
     {
         private async void SafeDepositSlipMenuItem_Click(object sender, EventArgs e)
         {
-            // Switches the slip type to Note.
+            // Switches the slip type to SafeDeposit.
             await ChangeSlipType(TransactionVoucherType.SafeDeposit);
         }
 
@@ -229,7 +229,7 @@ namespace fenmeLia
         {
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
-            // Customer codes can be set only on Entry rows, and rows that already have an
+            // Customer codes can be set only on HavaleEft rows, and rows that already have an
             // ErpFicheNo are locked.
             if (slipType != (int)TransactionVoucherType.HavaleEft) return;
 
@@ -276,7 +276,7 @@ namespace fenmeLia
         {
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
-            // Rows that already have a fiche number, and Note rows, never take a bank code.
+            // Rows that already have a fiche number, and SafeDeposit rows, never take a bank code.
             if (!string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString()) || slipType == (int)TransactionVoucherType.SafeDeposit)
                 return;
 
@@ -377,7 +377,7 @@ namespace fenmeLia
             if (e.Button.Kind == ButtonPredefines.Delete)
             {
                 gridView.SetFocusedRowCellValue("ErpCheckBillNo", string.Empty);
-                // Clearing the cheque numbers also puts the row back to NotTransferred.
+                // Clearing the cheque numbers also puts the row back to MissingData.
                 gridView.SetFocusedRowCellValue("Status", EnumHelper.GetDescription(DataStatus.MissingData));
             }
             else
@@ -442,7 +442,7 @@ namespace fenmeLia
         private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
         {
             // Changing the slip type needs at least one selected row. Inspecting or changing a
-            // fiche needs a focused row with a fiche number that is not a Note.
+            // fiche needs a focused row with a fiche number that is not a SafeDeposit.
             changeSlipTypeMenuItem.Enabled = gridView.SelectedRowsCount != 0;
             var enableMenu = !string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString())
                              && Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType")) !=
@@ -457,7 +457,7 @@ namespace fenmeLia
         {
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
-            // Ledger account codes apply only to Export and Bsmv rows.
+            // Ledger account codes apply only to Other and CreditCard rows.
             if (slipType != Convert.ToInt32(TransactionVoucherType.Other) && slipType != Convert.ToInt32(TransactionVoucherType.CreditCard)) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("AccountingCode", string.Empty);
@@ -483,7 +483,7 @@ namespace fenmeLia
                 gridView.SetFocusedRowCellValue("ErpCreditCardNo", string.Empty);
             else
             {
-                // Delete clears the card number on any row, but the lookup runs only for Bsmv
+                // Delete clears the card number on any row, but the lookup runs only for CreditCard
                 // rows.
                 if (slipType == (int)TransactionVoucherType.CreditCard)
                 {

@@ -30,11 +30,11 @@ namespace fenmeLia
 
         private void GridView_ShowingEditor(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Posted rows, whose status matches the TransactionAccounted description, are never
+            // Posted rows, whose status matches the Saved description, are never
             // editable in any column.
             var voucherType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
             
-            //TransactionAccounted
+            //Saved
             if (gridView.GetFocusedRowCellValue("Status")?.ToString() == EnumHelper.GetDescription(DataStatus.Saved))
                 e.Cancel = true;
 

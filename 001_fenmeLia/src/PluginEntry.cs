@@ -42,11 +42,7 @@ namespace fenmeLia
             // The loading screen is the first window, so WinForms belongs to the host's thread;
             // the service calls run away from it.
             ProcessHelper.LoadingScreen.ShowScreen();
-            var response = Task.Run(async () =>
-            {
-                await ProcessHelper.GetTokenAsync();
-                return await ProcessHelper.GetBankAccountTransactionsAsync(request);
-            }).GetAwaiter().GetResult();
+            var response = Task.Run(() => ProcessHelper.GetBankAccountTransactionsAsync(request)).GetAwaiter().GetResult();
 
             return new AccountSummary(request, response, account, settings.Accounts);
         }

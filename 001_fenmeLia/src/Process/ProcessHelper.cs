@@ -399,7 +399,7 @@ namespace fenmeLia.Process
                 }
             }
 
-            // The description match runs only for EFT and VIRMAN. It also runs when the IBAN,
+            // The description match runs only for HavaleEft and Transfer. It also runs when the IBAN,
             // account number or currency was missing and no query ran.
             if (string.IsNullOrEmpty(code) &&
                 (voucherType == TransactionVoucherType.HavaleEft || voucherType == TransactionVoucherType.Transfer))
@@ -1575,8 +1575,8 @@ namespace fenmeLia.Process
                 var tCariKodu = accountSummaryItem.ErpCustomerCode;
                 var tBankaHavaleEftTip = TBankaHavaleEftTip.tbCariHvl;
 
-                // The default is a customer transfer with ErpCustomerCode as counterpart. VIRMAN,
-                // and EFT with an ERP bank code, switch to a bank type whose counterpart is
+                // The default is a customer transfer with ErpCustomerCode as counterpart. Transfer,
+                // and HavaleEft with an ERP bank code, switch to a bank type whose counterpart is
                 // ErpBankCode.
                 if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Transfer)
                 {
@@ -2722,7 +2722,7 @@ namespace fenmeLia.Process
 
             var query =
                 "SELECT dbo.TRK(logtra.ACIKLAMA) as ACIKLAMA FROM TBLBNKLOGTRA logtra INNER JOIN TBLBNKHESTRA hestra ON logtra.ENTEGREFKEY = hestra.ENTEGREFKEY WHERE hestra.YEDEK15=@uniqueId";
-            // KAPORA_TRANSFER and MAAS_ODEMESI read the dekont line's ACIKLAMA1. HAVALE_EFT_ODEME
+            // Other and CreditCard read the dekont line's ACIKLAMA1. SafeDeposit
             // reads ACIKLAMA from the movement itself.
             if (voucherType == (int)TransactionVoucherType.Other ||
                 voucherType == (int)TransactionVoucherType.CreditCard)
@@ -2860,7 +2860,7 @@ namespace fenmeLia.Process
                     var bnkHesSabitDetails = new List<BnkHesSabitDetail>();
                     if (voucherType == TransactionVoucherType.HavaleEft)
                     {
-                        // EFT matches an account with a different TCMB code whose IBAN appears in
+                        // HavaleEft matches an account with a different TCMB code whose IBAN appears in
                         // the description with spaces removed. It also matches any account whose
                         // number appears after Turkish letters are folded and case is lowered;
                         // that alternative has no bank filter.
@@ -2877,7 +2877,7 @@ namespace fenmeLia.Process
                     }
                     else if (voucherType == TransactionVoucherType.Transfer)
                     {
-                        // VIRMAN needs the same TCMB code and an account other than
+                        // Transfer needs the same TCMB code and an account other than
                         // openNetHesCode. The account number is compared exactly as stored.
                         bnkHesSabitDetails =
                             BnkHesSabits.Where(
