@@ -14,14 +14,12 @@ namespace ErpDatabase
 {
     class Session
     {
-        /// <summary>One request at a time over the whole database; a session inside a
-        /// transaction keeps it until commit or rollback.</summary>
+        /// <summary>One request at a time over the whole database.</summary>
         static readonly SemaphoreSlim DbLock = new SemaphoreSlim(1, 1);
         static int _nextId;
         readonly TdsStream _tds;
         readonly SqliteConnection _db;
         readonly int _id = Interlocked.Increment(ref _nextId);
-        bool _holdsLock;
 
         public Session(Stream stream, string dbPath)
         {
@@ -38,7 +36,7 @@ namespace ErpDatabase
                     int type = _tds.Read(out var payload, out var status);
                     if (type < 0) break;
                     var w = new TokenWriter();
-                    if ((status & 0x08) != 0) { EndTransaction(); w.EnvChangeBytes(18, new byte[0], new byte[0]); }
+                    if ((status & 0x08) != 0) w.EnvChangeBytes(18, new byte[0], new byte[0]);
                     switch (type)
                     {
                         case TdsStream.PreLogin: _tds.Write(TdsStream.Reply, TdsParse.PreLoginReply()); continue;
@@ -48,8 +46,6 @@ namespace ErpDatabase
                             Locked(() => Execute(sql, new List<KeyValuePair<string, object>>(), w, false));
                             break;
                         case TdsStream.Rpc: Rpc(payload, w); break;
-                        case TdsStream.Attention: w.Done(0xFD, TokenWriter.DoneAttn, 0, 0); break;
-                        case TdsStream.TransactionManager: Transaction(payload, w); break;
                         default:
                             w.Info(true, 50000, "Unsupported request type " + type, 16);
                             w.Done(0xFD, TokenWriter.DoneError, 0, 0);
@@ -62,7 +58,6 @@ namespace ErpDatabase
             catch (Exception ex) { Console.Error.WriteLine("session " + _id + ": " + ex); }
             finally
             {
-                EndTransaction();
                 _db.Dispose();
             }
         }
@@ -106,42 +101,9 @@ namespace ErpDatabase
 
         void Locked(Action action)
         {
-            if (!_holdsLock && !DbLock.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("database is busy");
-            _holdsLock = true;
+            if (!DbLock.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("database is busy");
             try { action(); }
-            finally
-            {
-                // Keep the lock while this connection has an open transaction.
-                if (SQLitePCL.raw.sqlite3_get_autocommit(_db.Handle) != 0) { _holdsLock = false; DbLock.Release(); }
-            }
-        }
-
-        void EndTransaction()
-        {
-            if (!_holdsLock) return;
-            try { if (SQLitePCL.raw.sqlite3_get_autocommit(_db.Handle) == 0) Run("ROLLBACK"); } catch { }
-            _holdsLock = false;
-            DbLock.Release();
-        }
-
-        void Run(string sql) { using var c = _db.CreateCommand(); c.CommandText = sql; c.ExecuteNonQuery(); }
-
-        void Transaction(byte[] p, TokenWriter w)
-        {
-            int type = BitConverter.ToUInt16(p, TdsParse.SkipAllHeaders(p));
-            var descriptor = BitConverter.GetBytes((long)_id);
-            try
-            {
-                if (type == 5) { Locked(() => Run("BEGIN")); w.EnvChangeBytes(8, descriptor, new byte[0]); }
-                else if (type == 7) { Locked(() => Run("COMMIT")); w.EnvChangeBytes(9, new byte[0], descriptor); }
-                else if (type == 8) { Locked(() => Run("ROLLBACK")); w.EnvChangeBytes(10, new byte[0], descriptor); }
-                w.Done(0xFD, 0, 0, 0);
-            }
-            catch (Exception ex)
-            {
-                w.Info(true, 50000, ex.Message, 16);
-                w.Done(0xFD, TokenWriter.DoneError, 0, 0);
-            }
+            finally { DbLock.Release(); }
         }
 
         /// <summary>Runs the statements of one batch; false after an error (sent as an ERROR token).</summary>
@@ -199,7 +161,6 @@ namespace ErpDatabase
         {
             null => DBNull.Value,
             DateTime d => SqlRewriter.FormatDate(d),
-            bool b => b ? 1L : 0L,
             _ => v
         };
     }
@@ -211,11 +172,13 @@ namespace ErpDatabase
         public static (List<Column>, List<object[]>) Read(SqliteDataReader r)
         {
             var cols = new List<Column>();
+            var declared = new List<ColType?>();
             for (int i = 0; i < r.FieldCount; i++)
             {
                 string decl = "";
                 try { decl = r.GetDataTypeName(i).ToUpperInvariant(); } catch { }
-                cols.Add(new Column { Name = r.GetName(i), Type = Declared(decl) ?? ColType.NVarChar, Long = Declared(decl) == null });
+                declared.Add(Declared(decl));
+                cols.Add(new Column { Name = r.GetName(i) });
             }
             var raw = new List<object[]>();
             while (r.Read())
@@ -228,13 +191,10 @@ namespace ErpDatabase
             for (int i = 0; i < cols.Count; i++)
             {
                 var c = cols[i];
-                if (c.Long) c.Type = Infer(raw.Select(x => x[i]));
-                c.Long = false;
+                c.Type = declared[i] ?? Infer(raw.Select(x => x[i]));
                 bool ok = raw.All(x => TryConvert(c.Type, x[i], out _));
                 if (!ok) c.Type = ColType.NVarChar;
                 for (int j = 0; j < raw.Count; j++) { TryConvert(c.Type, raw[j][i], out var v); rows[j][i] = v; }
-                c.Long = c.Type == ColType.NVarChar ? rows.Any(x => x[i] is string s && s.Length > 4000)
-                       : c.Type == ColType.VarBinary && rows.Any(x => x[i] is byte[] b && b.Length > 8000);
             }
             return (cols, rows);
         }
@@ -244,12 +204,9 @@ namespace ErpDatabase
         static ColType? Declared(string d)
         {
             if (d == "" || d == "INTEGER" || d == "REAL" || d == "TEXT" || d == "BLOB") return null;
-            if (d.StartsWith("BIGINT")) return ColType.BigInt;
             if (d.Contains("INT")) return ColType.Int;
-            if (d.StartsWith("BIT")) return ColType.Bit;
-            if (d.Contains("DATE") || d.Contains("TIME")) return ColType.DateTime;
-            if (d.Contains("FLOA") || d.Contains("DOUB") || d.Contains("DEC") || d.Contains("NUM") || d.Contains("MONEY") || d.Contains("REAL")) return ColType.Float;
-            if (d.Contains("BIN") || d.Contains("IMAGE") || d.Contains("BLOB")) return ColType.VarBinary;
+            if (d.Contains("DATE")) return ColType.DateTime;
+            if (d.Contains("FLOA")) return ColType.Float;
             return ColType.NVarChar;
         }
 
@@ -257,9 +214,8 @@ namespace ErpDatabase
         {
             var vs = values.Where(v => v != null).ToList();
             if (vs.Count == 0) return ColType.NVarChar;
-            if (vs.All(v => v is long)) return vs.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? ColType.Int : ColType.BigInt;
+            if (vs.All(v => v is long)) return ColType.Int;
             if (vs.All(v => v is long || v is double)) return ColType.Float;
-            if (vs.All(v => v is byte[])) return ColType.VarBinary;
             return ColType.NVarChar;
         }
 
@@ -271,30 +227,22 @@ namespace ErpDatabase
             switch (t)
             {
                 case ColType.Int:
-                case ColType.BigInt:
                     if (v is long l) result = l;
                     else if (v is double d) result = (long)d;
                     else if (v is string s && long.TryParse(s.Trim(), NumberStyles.Integer, inv, out var p)) result = p;
                     else return false;
-                    return t == ColType.BigInt || ((long)result >= int.MinValue && (long)result <= int.MaxValue);
+                    return (long)result >= int.MinValue && (long)result <= int.MaxValue;
                 case ColType.Float:
                     if (v is long l2) result = (double)l2;
                     else if (v is double d2) result = d2;
                     else if (v is string s2 && double.TryParse(s2.Trim(), NumberStyles.Float, inv, out var f)) result = f;
                     else return false;
                     return true;
-                case ColType.Bit:
-                    if (v is long l3) { result = l3 != 0; return true; }
-                    if (v is string s3 && (s3 == "1" || s3 == "0" || bool.TryParse(s3, out _))) { result = s3 == "1" || s3.Equals("true", StringComparison.OrdinalIgnoreCase); return true; }
-                    return false;
                 case ColType.DateTime:
                     if (v is string s4 && SqlRewriter.TryParseDate(s4, 0, out var dt)) { result = dt; return true; }
                     return false;
-                case ColType.VarBinary:
-                    result = v as byte[];
-                    return result != null;
                 default:
-                    result = v is double dd ? dd.ToString("R", inv) : v is byte[] b ? Convert.ToBase64String(b) : Convert.ToString(v, inv);
+                    result = v is double dd ? dd.ToString("R", inv) : Convert.ToString(v, inv);
                     return true;
             }
         }

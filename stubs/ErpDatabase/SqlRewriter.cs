@@ -76,31 +76,16 @@ namespace ErpDatabase
         {
             (new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)", RegexOptions.IgnoreCase), ""),
             (new Regex(@"\b\w+\.\.(?=\w)"), ""),                                  // NETSIS..KUR -> KUR
-            (new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase), ""),
+            (new Regex(@"\bdbo\.", RegexOptions.IgnoreCase), ""),
             (new Regex(@"\bISNULL\s*\(", RegexOptions.IgnoreCase), "IFNULL("),
-            (new Regex(@"\bLEN\s*\(", RegexOptions.IgnoreCase), "LENGTH("),
-            (new Regex(@"\bDEFAULT\s*\(?\s*GETDATE\s*\(\s*\)\s*\)?", RegexOptions.IgnoreCase), "DEFAULT (datetime('now','localtime'))"),
             (new Regex(@"\bGETDATE\s*\(\s*\)", RegexOptions.IgnoreCase), "datetime('now','localtime')"),
-            (new Regex(@"\bNEWID\s*\(\s*\)", RegexOptions.IgnoreCase), "upper(hex(randomblob(16)))"),
-            (new Regex(@"(@@IDENTITY\b|\bSCOPE_IDENTITY\s*\(\s*\))", RegexOptions.IgnoreCase), "last_insert_rowid()"),
-            (new Regex(@"\bCONVERT\s*\(\s*(\w+)\s*(\(\s*[\w\s,]*\))?\s*,", RegexOptions.IgnoreCase), "CONVERT('$1',"),
-            (new Regex(@"\bN(?=" + Open + ")"), ""),                                 // N'text'
-            (new Regex("(?<=" + Close + @")\s*\+"), " ||"),                              // 'text' + x
-            (new Regex(@"\+\s*(?=" + Open + ")"), "|| "),                              // x + 'text'
-            (new Regex(@"\b(BEGIN|COMMIT|ROLLBACK)\s+TRAN(SACTION)?\b", RegexOptions.IgnoreCase), "$1"),
-            // table definitions in the own schema file
-            (new Regex(@"\b(BIG)?INT\s+IDENTITY\s*(\(\s*\d+\s*,\s*\d+\s*\))?(\s+NOT\s+NULL)?(\s+PRIMARY\s+KEY)?", RegexOptions.IgnoreCase), "INTEGER PRIMARY KEY AUTOINCREMENT"),
-            (new Regex(@"\(\s*MAX\s*\)", RegexOptions.IgnoreCase), ""),
-            (new Regex(@"\b(CLUSTERED|NONCLUSTERED)\b", RegexOptions.IgnoreCase), ""),
+            (new Regex(@"\bCONVERT\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase), "CONVERT('$1',"),
         };
 
-        static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
-        static readonly Regex SetOption = new Regex(@"^\s*SET\s+(NOCOUNT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|DATEFORMAT|LANGUAGE|TEXTSIZE|XACT_ABORT|TRANSACTION\s+ISOLATION|LOCK_TIMEOUT|IMPLICIT_TRANSACTIONS|DEADLOCK_PRIORITY|NUMERIC_ROUNDABORT)\b", RegexOptions.IgnoreCase);
-        static readonly Regex UseDb = new Regex(@"^\s*USE\s+\[?\w+\]?\s*$", RegexOptions.IgnoreCase);
+        static readonly Regex Top = new Regex(@"\bSELECT\s+TOP\s+(\d+)", RegexOptions.IgnoreCase);
 
         static string RewriteOne(string s, ICollection<string> parameterNames)
         {
-            if (SetOption.IsMatch(s) || UseDb.IsMatch(s) || Regex.IsMatch(s, @"^\s*GO\s*$", RegexOptions.IgnoreCase)) return "";
             foreach (var (re, to) in Simple) s = re.Replace(s, to);
             // SELECT TOP n ... -> SELECT ... LIMIT n at the end of that SELECT (its parenthesis or the statement)
             Match m;
@@ -112,8 +97,8 @@ namespace ErpDatabase
                     if (s[i] == '(') depth++;
                     else if (s[i] == ')') { if (depth == 0) { end = i; break; } depth--; }
                 }
-                s = s.Substring(0, end) + " LIMIT " + m.Groups[2].Value + " " + s.Substring(end);
-                s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + " " + s.Substring(m.Index + m.Length);
+                s = s.Substring(0, end) + " LIMIT " + m.Groups[1].Value + " " + s.Substring(end);
+                s = s.Substring(0, m.Index) + "SELECT " + s.Substring(m.Index + m.Length);
             }
             if (parameterNames != null && parameterNames.Count > 0)
                 s = Regex.Replace(s, @"@\w+", p =>
@@ -131,24 +116,15 @@ namespace ErpDatabase
         public static string FormatDate(DateTime d) =>
             d.ToString(d.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
 
-        static readonly string[] IsoFormats =
-        {
-            "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFF",
-            "yyyyMMdd", "yyyy-MM-dd HH:mm", "yyyyMMdd HH:mm:ss"
-        };
-        static readonly string[] DayFirstFormats =
-        {
-            "d/M/yyyy", "d/M/yyyy H:m", "d/M/yyyy H:m:s", "d/M/yyyy H:m:s.FFF", "d.M.yyyy", "d.M.yyyy H:m", "d.M.yyyy H:m:s", "d.M.yyyy H:m:s.FFF",
-            "d-M-yyyy", "d-M-yyyy H:m:s", "d/M/yy", "d.M.yy"
-        };
+        static readonly string[] IsoFormats = { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.FFFFFFF" };
+        static readonly string[] DayFirstFormats = { "d/M/yyyy", "d/M/yyyy H:m:s", "d.M.yyyy", "d.M.yyyy H:m:s" };
 
         public static bool TryParseDate(string text, int style, out DateTime d)
         {
             text = text.Trim();
-            if (style == 103 || style == 104 || style == 105 || style == 3 || style == 4)
+            if (style == 103)
                 return DateTime.TryParseExact(text, DayFirstFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
-            return DateTime.TryParseExact(text, IsoFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)
-                || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
+            return DateTime.TryParseExact(text, IsoFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
         }
 
         /// <summary>CONVERT(type, value[, style]) after the rewrite turned the type into a string.</summary>
@@ -159,21 +135,11 @@ namespace ErpDatabase
             string text = System.Convert.ToString(value, CultureInfo.InvariantCulture);
             switch (type)
             {
-                case "date": case "datetime": case "datetime2": case "smalldatetime":
+                case "date": case "datetime":
                     if (!TryParseDate(text, (int)style, out var d))
                         throw new InvalidOperationException("Conversion failed when converting date and/or time from character string.");
                     return FormatDate(type == "date" ? d.Date : d);
-                case "int": case "bigint": case "smallint": case "tinyint":
-                    if (value is long) return value;
-                    if (value is double dbl) return (long)dbl;
-                    if (long.TryParse(text.Trim(), out var l)) return l;
-                    throw new InvalidOperationException($"Conversion failed when converting the varchar value '{text}' to data type int.");
-                case "float": case "real": case "decimal": case "numeric": case "money":
-                    if (double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var f)) return f;
-                    throw new InvalidOperationException("Error converting data type varchar to " + type + ".");
                 default:
-                    if ((style == 103 || style == 104) && TryParseDate(text, 0, out var dd))
-                        return dd.ToString(style == 103 ? "dd/MM/yyyy" : "dd.MM.yyyy", CultureInfo.InvariantCulture);
                     return text;
             }
         }

@@ -11,7 +11,7 @@ namespace ErpDatabase
     /// <summary>Reads and writes TDS messages (one message = packets up to the EOM bit).</summary>
     class TdsStream
     {
-        public const byte SqlBatch = 1, Rpc = 3, Reply = 4, Attention = 6, TransactionManager = 14, Login7 = 16, PreLogin = 18;
+        public const byte SqlBatch = 1, Rpc = 3, Reply = 4, Login7 = 16, PreLogin = 18;
         readonly Stream _s;
         public int PacketSize = 4096;
         public TdsStream(Stream s) { _s = s; }
@@ -69,19 +69,18 @@ namespace ErpDatabase
     }
 
     /// <summary>The column types the server sends.</summary>
-    enum ColType { Int, BigInt, Float, Bit, DateTime, NVarChar, VarBinary }
+    enum ColType { Int, Float, DateTime, NVarChar }
 
     class Column
     {
         public string Name;
         public ColType Type;
-        public bool Long; // nvarchar(max)/varbinary(max), sent as PLP
     }
 
     /// <summary>Builds a reply message out of TDS tokens.</summary>
     class TokenWriter
     {
-        public const ushort DoneMore = 1, DoneError = 2, DoneCount = 0x10, DoneAttn = 0x20;
+        public const ushort DoneMore = 1, DoneError = 2, DoneCount = 0x10;
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         static readonly DateTime SqlEpoch = new DateTime(1900, 1, 1);
         readonly BinaryWriter _w;
@@ -151,12 +150,9 @@ namespace ErpDatabase
                 switch (c.Type)
                 {
                     case ColType.Int: _w.Write((byte)0x26); _w.Write((byte)4); break;
-                    case ColType.BigInt: _w.Write((byte)0x26); _w.Write((byte)8); break;
                     case ColType.Float: _w.Write((byte)0x6D); _w.Write((byte)8); break;
-                    case ColType.Bit: _w.Write((byte)0x68); _w.Write((byte)1); break;
                     case ColType.DateTime: _w.Write((byte)0x6F); _w.Write((byte)8); break;
-                    case ColType.NVarChar: _w.Write((byte)0xE7); _w.Write((ushort)(c.Long ? 0xFFFF : 8000)); _w.Write(Collation); break;
-                    case ColType.VarBinary: _w.Write((byte)0xA5); _w.Write((ushort)(c.Long ? 0xFFFF : 8000)); break;
+                    case ColType.NVarChar: _w.Write((byte)0xE7); _w.Write((ushort)8000); _w.Write(Collation); break;
                 }
                 BVarChar(c.Name);
             }
@@ -170,17 +166,10 @@ namespace ErpDatabase
             {
                 var c = cols[i];
                 var v = values[i];
-                if (c.Type == ColType.NVarChar || c.Type == ColType.VarBinary)
+                if (c.Type == ColType.NVarChar)
                 {
-                    byte[] b = v == null ? null : v as byte[] ?? Encoding.Unicode.GetBytes((string)v);
-                    if (c.Long)
-                    {
-                        if (b == null) { _w.Write(ulong.MaxValue); continue; }
-                        _w.Write((ulong)b.Length);
-                        if (b.Length > 0) { _w.Write(b.Length); _w.Write(b); }
-                        _w.Write(0);
-                    }
-                    else if (b == null) _w.Write((ushort)0xFFFF);
+                    byte[] b = v == null ? null : Encoding.Unicode.GetBytes((string)v);
+                    if (b == null) _w.Write((ushort)0xFFFF);
                     else { _w.Write((ushort)b.Length); _w.Write(b); }
                     continue;
                 }
@@ -188,9 +177,7 @@ namespace ErpDatabase
                 switch (c.Type)
                 {
                     case ColType.Int: _w.Write((byte)4); _w.Write((int)(long)v); break;
-                    case ColType.BigInt: _w.Write((byte)8); _w.Write((long)v); break;
                     case ColType.Float: _w.Write((byte)8); _w.Write((double)v); break;
-                    case ColType.Bit: _w.Write((byte)1); _w.Write((byte)((bool)v ? 1 : 0)); break;
                     case ColType.DateTime:
                         var d = (DateTime)v;
                         _w.Write((byte)8);
@@ -253,14 +240,13 @@ namespace ErpDatabase
             if (nameLen == 0xFFFF)
             {
                 int id = r.ReadUInt16();
-                proc = id == 10 ? "sp_executesql" : id == 11 ? "sp_prepare" : id == 13 ? "sp_prepexec" : "proc#" + id;
+                proc = id == 10 ? "sp_executesql" : "proc#" + id;
             }
             else proc = Encoding.Unicode.GetString(r.ReadBytes(nameLen * 2));
             r.ReadUInt16(); // option flags
             while (r.BaseStream.Position < p.Length)
             {
                 int b = r.ReadByte();
-                if (b == 0x80 || b == 0xFF) break; // next RPC in a batch: only the first one is run
                 string name = Encoding.Unicode.GetString(r.ReadBytes(b * 2));
                 r.ReadByte(); // status flags
                 parameters.Add(new KeyValuePair<string, object>(name, ReadValue(r)));
@@ -273,119 +259,35 @@ namespace ErpDatabase
             byte type = r.ReadByte();
             switch (type)
             {
-                case 0x1F: return null;
-                case 0x30: return (long)r.ReadByte();
-                case 0x32: return r.ReadByte() != 0;
-                case 0x34: return (long)r.ReadInt16();
-                case 0x38: return (long)r.ReadInt32();
-                case 0x7F: return r.ReadInt64();
-                case 0x3B: return (double)r.ReadSingle();
-                case 0x3E: return r.ReadDouble();
-                case 0x3D: return ReadDateTime(r, 8);
-                case 0x3A: return ReadDateTime(r, 4);
-                case 0x3C: return Money(r, 8);
-                case 0x7A: return Money(r, 4);
-                case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+                case 0x26: case 0x6D: case 0x6F:
                     {
                         r.ReadByte(); // max length
                         int len = r.ReadByte();
                         if (len == 0) return null;
                         switch (type)
                         {
-                            case 0x26: return len == 1 ? r.ReadByte() : len == 2 ? r.ReadInt16() : len == 4 ? (long)r.ReadInt32() : r.ReadInt64();
-                            case 0x68: return r.ReadByte() != 0;
-                            case 0x6D: return len == 4 ? (double)r.ReadSingle() : r.ReadDouble();
-                            case 0x6E: return Money(r, len);
-                            case 0x6F: return ReadDateTime(r, len);
-                            default: return new Guid(r.ReadBytes(16)).ToString().ToUpperInvariant();
+                            case 0x26: return len == 2 ? r.ReadInt16() : (long)r.ReadInt32();
+                            case 0x6D: return r.ReadDouble();
+                            default: return ReadDateTime(r);
                         }
                     }
-                case 0x6A: case 0x6C:
+                case 0xE7:
                     {
-                        r.ReadByte(); r.ReadByte(); int scale = r.ReadByte();
-                        int len = r.ReadByte();
-                        if (len == 0) return null;
-                        bool positive = r.ReadByte() == 1;
-                        var bytes = r.ReadBytes(len - 1);
-                        var big = new System.Numerics.BigInteger(Pad(bytes));
-                        decimal d = (decimal)big;
-                        for (int i = 0; i < scale; i++) d /= 10;
-                        return (double)(positive ? d : -d);
-                    }
-                case 0x28:
-                    {
-                        int len = r.ReadByte();
-                        if (len == 0) return null;
-                        return new DateTime(1, 1, 1).AddDays(Read3(r));
-                    }
-                case 0x2A:
-                    {
-                        int scale = r.ReadByte();
-                        int len = r.ReadByte();
-                        if (len == 0) return null;
-                        var t = r.ReadBytes(len - 3);
-                        long ticks = (long)new System.Numerics.BigInteger(Pad(t));
-                        for (int i = scale; i < 7; i++) ticks *= 10;
-                        return new DateTime(1, 1, 1).AddDays(Read3(r)).AddTicks(ticks);
-                    }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
-                    {
-                        int max = r.ReadUInt16();
-                        bool text = type != 0xA5 && type != 0xAD;
-                        if (text) r.ReadBytes(5);
-                        byte[] data;
-                        if (max == 0xFFFF) data = ReadPlp(r);
-                        else
-                        {
-                            int len = r.ReadUInt16();
-                            data = len == 0xFFFF ? null : r.ReadBytes(len);
-                        }
-                        if (data == null) return null;
-                        if (!text) return data;
-                        return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
-                    }
-                case 0x63: case 0x23: case 0x22:
-                    {
-                        r.ReadInt32();
-                        if (type != 0x22) r.ReadBytes(5);
-                        int len = r.ReadInt32();
-                        if (len == -1) return null;
-                        var data = r.ReadBytes(len);
-                        return type == 0x63 ? Encoding.Unicode.GetString(data) : type == 0x23 ? Encoding.Latin1.GetString(data) : data;
+                        r.ReadUInt16(); // max length
+                        r.ReadBytes(5); // collation
+                        int len = r.ReadUInt16();
+                        return len == 0xFFFF ? null : Encoding.Unicode.GetString(r.ReadBytes(len));
                     }
                 default:
                     throw new NotSupportedException("parameter type 0x" + type.ToString("X2") + " is not supported");
             }
         }
 
-        static byte[] Pad(byte[] b) { var x = new byte[b.Length + 1]; Buffer.BlockCopy(b, 0, x, 0, b.Length); return x; }
-        static int Read3(BinaryReader r) { var b = r.ReadBytes(3); return b[0] | (b[1] << 8) | (b[2] << 16); }
-        static double Money(BinaryReader r, int len)
+        static DateTime ReadDateTime(BinaryReader r)
         {
-            long v = len == 4 ? r.ReadInt32() : ((long)r.ReadInt32() << 32) | r.ReadUInt32();
-            return v / 10000.0;
-        }
-
-        static DateTime ReadDateTime(BinaryReader r, int len)
-        {
-            if (len == 4) return SqlEpoch.AddDays(r.ReadUInt16()).AddMinutes(r.ReadUInt16());
             int days = r.ReadInt32();
             uint ticks = r.ReadUInt32();
             return SqlEpoch.AddDays(days).AddTicks((long)Math.Round(ticks * (TimeSpan.TicksPerSecond / 300.0)));
-        }
-
-        static byte[] ReadPlp(BinaryReader r)
-        {
-            ulong total = r.ReadUInt64();
-            if (total == ulong.MaxValue) return null;
-            var ms = new MemoryStream();
-            while (true)
-            {
-                int chunk = r.ReadInt32();
-                if (chunk == 0) break;
-                ms.Write(r.ReadBytes(chunk), 0, chunk);
-            }
-            return ms.ToArray();
         }
     }
 }
