@@ -12,19 +12,14 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Glyph, Ellipsis, Delete, Combo, DropDown, OK, Close, Search, Clear }
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    public enum ButtonPredefines { Ellipsis, Delete, DropDown }
+    public enum TextEditStyles { Standard, DisableTextEditor }
 
     public class EditorButton
     {
         public EditorButton() : this(ButtonPredefines.Ellipsis) { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
         public ButtonPredefines Kind { get; set; }
-        public string Caption { get; set; } = string.Empty;
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
-        public int Width { get; set; } = 18;
-        public object Tag { get; set; }
     }
 
     public class EditorButtonCollection : Collection<EditorButton>
@@ -36,10 +31,6 @@ namespace DevExpress.XtraEditors.Controls
     {
         internal event EventHandler Changed;
         public void AddRange(object[] items) { foreach (var i in items) base.InsertItem(Count, i); Changed?.Invoke(this, EventArgs.Empty); }
-        protected override void InsertItem(int index, object item) { base.InsertItem(index, item); Changed?.Invoke(this, EventArgs.Empty); }
-        protected override void RemoveItem(int index) { base.RemoveItem(index); Changed?.Invoke(this, EventArgs.Empty); }
-        protected override void ClearItems() { base.ClearItems(); Changed?.Invoke(this, EventArgs.Empty); }
-        protected override void SetItem(int index, object item) { base.SetItem(index, item); Changed?.Invoke(this, EventArgs.Empty); }
     }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
@@ -88,7 +79,6 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemDateEdit : RepositoryItemButtonEdit
     {
         public RepositoryItemTimeEdit CalendarTimeProperties { get; } = new RepositoryItemTimeEdit();
-        public string DisplayFormatString { get; set; } = "d";
     }
 
     public class RepositoryItemComboBox : RepositoryItemButtonEdit
@@ -104,13 +94,12 @@ namespace DevExpress.XtraEditors
     public class BaseEdit : Control
     {
         object _value;
-        public event EventHandler EditValueChanged;
         public virtual object EditValue
         {
             get => _value;
             set { if (Equals(_value, value)) return; _value = value; OnEditValueChanged(); }
         }
-        protected virtual void OnEditValueChanged() { base.Text = DisplayText; EditValueChanged?.Invoke(this, EventArgs.Empty); }
+        protected virtual void OnEditValueChanged() { base.Text = DisplayText; }
         protected virtual string DisplayText => _value == null ? string.Empty : Convert.ToString(_value, CultureInfo.CurrentCulture);
         public override string Text { get => DisplayText; set => EditValue = value; }
         protected override Size DefaultSize => new Size(100, 20);
@@ -119,18 +108,14 @@ namespace DevExpress.XtraEditors
     /// <summary>Text box with editor buttons; in the grid it is the in-place editor of button columns.</summary>
     public class ButtonEdit : BaseEdit
     {
-        public ButtonEdit() : this(new RepositoryItemButtonEdit()) { }
         public ButtonEdit(RepositoryItemButtonEdit properties) { Properties = properties; }
         public RepositoryItemButtonEdit Properties { get; }
-        public event ButtonPressedEventHandler ButtonClick;
 
-        /// <summary>Presses the given button: raises ButtonClick of the editor and of its repository item.</summary>
+        /// <summary>Presses the given button: raises ButtonClick of its repository item.</summary>
         public void PerformClick(EditorButton button)
         {
-            if (button == null || !button.Enabled) return;
-            var e = new ButtonPressedEventArgs(button);
-            ButtonClick?.Invoke(this, e);
-            Properties.RaiseButtonClick(this, e);
+            if (button == null) return;
+            Properties.RaiseButtonClick(this, new ButtonPressedEventArgs(button));
         }
     }
 
@@ -194,7 +179,7 @@ namespace DevExpress.XtraEditors
             set => base.EditValue = value is string s ? (DateTime.TryParse(s, out var d) ? (object)d : null) : value;
         }
 
-        protected override string DisplayText => EditValue is DateTime d ? d.ToString(Properties.DisplayFormatString, CultureInfo.CurrentCulture) : string.Empty;
+        protected override string DisplayText => EditValue is DateTime d ? d.ToString("d", CultureInfo.CurrentCulture) : string.Empty;
 
         protected override void OnEditValueChanged() { _box.Text = DisplayText; base.OnEditValueChanged(); }
 
@@ -240,8 +225,6 @@ namespace DevExpress.XtraEditors
             get => EditValue == null ? -1 : Properties.Items.IndexOf(EditValue);
             set => EditValue = value >= 0 && value < Properties.Items.Count ? Properties.Items[value] : null;
         }
-
-        public object SelectedItem { get => SelectedIndex >= 0 ? EditValue : null; set => EditValue = value; }
 
         protected override void OnEditValueChanged()
         {

@@ -64,7 +64,6 @@ namespace DevExpress.XtraGrid
             set { _dataSource = value; (_mainView as GridView)?.OnDataSourceChanged(); }
         }
 
-        public void RefreshDataSource() => (_mainView as GridView)?.OnDataSourceChanged();
         public void BeginInit() { }
         public void EndInit() { (_mainView as GridView)?.Rebuild(); }
         protected override Size DefaultSize => new Size(400, 200);
@@ -76,7 +75,6 @@ namespace DevExpress.XtraGrid.Columns
     public class OptionsColumn
     {
         public bool AllowEdit { get; set; } = true;
-        public bool ReadOnly { get; set; }
         public DefaultBoolean Printable { get; set; } = DefaultBoolean.Default;
     }
 
@@ -84,7 +82,6 @@ namespace DevExpress.XtraGrid.Columns
     {
         bool _visible;
         int _visibleIndex = -1, _width = 75;
-        string _caption;
 
         public GridView View { get; internal set; }
         public string Name { get; set; }
@@ -94,12 +91,10 @@ namespace DevExpress.XtraGrid.Columns
         public RepositoryItem ColumnEdit { get; set; }
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
 
-        /// <summary>Caption set by hand, else the bound property's [DisplayName], else the field name split at its capitals.</summary>
-        public string Caption { get => _caption ?? View?.FieldDisplayName(FieldName) ?? SplitName(FieldName); set { _caption = value; View?.OnColumnChanged(this); } }
-        public string GetCaption() => Caption;
+        /// <summary>The bound property's [DisplayName], else the field name split at its capitals.</summary>
+        public string Caption => View?.FieldDisplayName(FieldName) ?? SplitName(FieldName);
         public bool Visible { get => _visible; set { _visible = value; View?.OnColumnChanged(this); } }
         public int VisibleIndex { get => _visibleIndex; set { _visibleIndex = value; View?.OnColumnChanged(this); } }
         public int Width { get => _width; set { _width = value; View?.OnColumnChanged(this); } }
@@ -123,9 +118,7 @@ namespace DevExpress.XtraGrid.Columns
         internal GridColumnCollection(GridView view) { _view = view; }
         public void AddRange(GridColumn[] columns) { foreach (var c in columns) Add(c); }
         public GridColumn this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
-        public GridColumn ColumnByFieldName(string fieldName) => this[fieldName];
         protected override void InsertItem(int index, GridColumn item) { item.View = _view; base.InsertItem(index, item); _view.Rebuild(); }
-        protected override void RemoveItem(int index) { this[index].View = null; base.RemoveItem(index); _view.Rebuild(); }
     }
 
     public class GridColumnSortInfo
@@ -143,8 +136,8 @@ namespace DevExpress.XtraGrid.Columns
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ScrollVisibility { Never, Always, Auto }
-    public enum ShowFilterPanelMode { Default, ShowAlways, Never }
+    public enum ScrollVisibility { Always }
+    public enum ShowFilterPanelMode { Never }
 
     public abstract class BaseView : Component, ISupportInitialize
     {
@@ -163,41 +156,31 @@ namespace DevExpress.XtraGrid.Views.Base
         public virtual void EndInit() { }
     }
 
-    public abstract class ColumnView : BaseView { }
-
     public delegate void RowCellCustomDrawEventHandler(object sender, RowCellCustomDrawEventArgs e);
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
     public delegate void PrintInitializeEventHandler(object sender, PrintInitializeEventArgs e);
 
     public class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value) { RowHandle = rowHandle; Column = column; Value = value; }
+        public CellValueChangedEventArgs(int rowHandle, GridColumn column) { RowHandle = rowHandle; Column = column; }
         public int RowHandle { get; }
         public GridColumn Column { get; }
-        public object Value { get; }
     }
 
     public class RowCellCustomDrawEventArgs : EventArgs
     {
-        readonly Action _defaultDraw;
-        internal bool DefaultDrawn;
         internal RowCellCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, int rowHandle,
-            GridColumn column, object cellValue, string displayText, Action defaultDraw)
+            GridColumn column, string displayText)
         {
             Cache = cache; Bounds = bounds; Appearance = appearance; RowHandle = rowHandle; Column = column;
-            CellValue = cellValue; DisplayText = displayText; _defaultDraw = defaultDraw;
+            DisplayText = displayText;
         }
         public GraphicsCache Cache { get; }
-        public Graphics Graphics => Cache.Graphics;
         public Rectangle Bounds { get; }
         public AppearanceObject Appearance { get; }
         public int RowHandle { get; }
         public GridColumn Column { get; }
-        public object CellValue { get; }
-        public string DisplayText { get; set; }
-        public bool Handled { get; set; }
-        /// <summary>Paints the cell's usual look now; drawing after this call lands on top of it.</summary>
-        public void DefaultDraw() { if (DefaultDrawn) return; DefaultDrawn = true; _defaultDraw(); Cache.Flush(); }
+        public string DisplayText { get; }
     }
 
     public class PrintInitializeEventArgs : EventArgs
@@ -211,9 +194,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
     public class GridCellInfo
     {
-        internal GridCellInfo(int rowHandle, GridColumn column, Rectangle bounds) { RowHandle = rowHandle; Column = column; Bounds = bounds; }
-        public int RowHandle { get; }
-        public GridColumn Column { get; }
+        internal GridCellInfo(Rectangle bounds) { Bounds = bounds; }
         public Rectangle Bounds { get; }
     }
 
@@ -221,35 +202,29 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     {
         readonly GridView _view;
         internal GridViewInfo(GridView view) { _view = view; }
-        public GridView View => _view;
 
         /// <summary>The on-screen cell, with bounds relative to the grid control; null when not shown.</summary>
         public GridCellInfo GetGridCellInfo(int rowHandle, GridColumn column)
         {
             var r = _view.GetCellBounds(rowHandle, column);
-            return r.IsEmpty ? null : new GridCellInfo(rowHandle, column, r);
+            return r.IsEmpty ? null : new GridCellInfo(r);
         }
     }
 }
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
+    public enum GridMultiSelectMode { CheckBoxRowSelect }
 
     public class GridViewAppearances
     {
         public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
-        public AppearanceObject Row { get; } = new AppearanceObject();
-        public AppearanceObject OddRow { get; } = new AppearanceObject();
-        public AppearanceObject EvenRow { get; } = new AppearanceObject();
-        public AppearanceObject FocusedRow { get; } = new AppearanceObject();
     }
 
     public class GridOptionsPrint
     {
         public string RtfPageHeader { get; set; } = string.Empty;
         public bool EnableAppearanceOddRow { get; set; }
-        public bool PrintHeader { get; set; } = true;
     }
 
     public class GridOptionsSelection
@@ -268,7 +243,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool ShowGroupPanel { get; set; } = true;
     }
 
-    public class GridView : ColumnView
+    public class GridView : BaseView
     {
         const int ButtonWidth = 18;
         IList _rows = new object[0];
@@ -287,7 +262,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridOptionsPrint OptionsPrint { get; } = new GridOptionsPrint();
         public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
-        public ScrollVisibility HorzScrollVisibility { get; set; } = ScrollVisibility.Auto;
+        public ScrollVisibility HorzScrollVisibility { get; set; }
         /// <summary>Kept and handed back; rows are not filtered by it.</summary>
         public string ActiveFilterString { get; set; } = string.Empty;
         public bool IsDefaultState => !(Grid?.IsCurrentCellInEditMode ?? false) && ActiveEditor == null;
@@ -300,14 +275,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event PrintInitializeEventHandler PrintInitialize;
 
         DataGridView Grid => GridControl?.Grid;
-        bool HasSelector => OptionsSelection.MultiSelect && OptionsSelection.MultiSelectMode == GridMultiSelectMode.CheckBoxRowSelect;
+        bool HasSelector => OptionsSelection.MultiSelect;
 
         // ---------- rows and values ----------
         public int DataRowCount => _rows.Count;
-        public int RowCount => _rows.Count;
         public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < _rows.Count;
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? _rows[rowHandle] : null;
-        public object GetFocusedRow() => GetRow(FocusedRowHandle);
 
         public object GetRowCellValue(int rowHandle, string fieldName) => ValueOf(GetRow(rowHandle), fieldName);
 
@@ -318,7 +291,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
         public object GetRowCellValue(int rowHandle, GridColumn column) => column == null ? null : GetRowCellValue(rowHandle, column.FieldName);
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
-        public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
 
         /// <summary>Writes through the row object's property and raises CellValueChanged for a field that has a column.</summary>
         public void SetRowCellValue(int rowHandle, string fieldName, object value)
@@ -330,20 +302,18 @@ namespace DevExpress.XtraGrid.Views.Grid
             pd.SetValue(row, v);
             var col = Columns[fieldName];
             RefreshRowCell(rowHandle, col);
-            if (col != null) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, col, v));
+            if (col != null) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, col));
         }
         public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }
         public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
-        public void SetFocusedRowCellValue(GridColumn column, object value) => SetRowCellValue(FocusedRowHandle, column, value);
 
         public string GetRowCellDisplayText(int rowHandle, GridColumn column) => FormatValue(GetRowCellValue(rowHandle, column), column);
-        public string GetRowCellDisplayText(int rowHandle, string fieldName) => GetRowCellDisplayText(rowHandle, Columns[fieldName]);
 
         internal static string FormatValue(object v, GridColumn col)
         {
             if (v == null || v is DBNull) return string.Empty;
             var f = col?.DisplayFormat;
-            if (v is DateTime d) return d.ToString(f != null && f.FormatType == FormatType.DateTime && f.FormatString != "" ? f.FormatString : "d", CultureInfo.CurrentCulture);
+            if (v is DateTime d) return d.ToString("d", CultureInfo.CurrentCulture);
             if (f != null && f.FormatType == FormatType.Numeric && f.FormatString != "" && v is IFormattable n && !(v is Enum))
                 return n.ToString(f.FormatString, CultureInfo.CurrentCulture);
             return Convert.ToString(v, CultureInfo.CurrentCulture);
@@ -371,38 +341,36 @@ namespace DevExpress.XtraGrid.Views.Grid
             finally { _sync = false; }
             g.InvalidateCell(dc.Index, rowHandle);
         }
-        public void RefreshData() => LoadRows();
         public void ClearColumnsFilter() => ActiveFilterString = string.Empty;
 
         // ---------- selection ----------
         public int SelectedRowsCount => _selected.Count;
         public int[] GetSelectedRows() => _selected.OrderBy(h => h).ToArray();
-        public bool IsRowSelected(int rowHandle) => _selected.Contains(rowHandle);
 
         public void SelectRow(int rowHandle)
         {
             if (!IsValidRowHandle(rowHandle) || !_selected.Add(rowHandle)) return;
             InvalidateRow(rowHandle);
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Add, rowHandle));
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
         public void UnselectRow(int rowHandle)
         {
             if (!_selected.Remove(rowHandle)) return;
             InvalidateRow(rowHandle);
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Remove, rowHandle));
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
         public void ClearSelection()
         {
             if (_selected.Count == 0) return;
             _selected.Clear();
             Grid?.Invalidate();
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle));
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
         public void SelectAll()
         {
             for (int i = 0; i < _rows.Count; i++) _selected.Add(i);
             Grid?.Invalidate();
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle));
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
         void InvalidateRow(int h) { var g = Grid; if (g != null && h < g.Rows.Count) g.InvalidateRow(h); }
@@ -437,7 +405,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void ShowEditor()
         {
             var col = _focusedColumn;
-            if (col == null || !IsValidRowHandle(_focusedRow) || !col.OptionsColumn.AllowEdit || col.OptionsColumn.ReadOnly) return;
+            if (col == null || !IsValidRowHandle(_focusedRow) || !col.OptionsColumn.AllowEdit) return;
             var ce = new CancelEventArgs();
             ShowingEditor?.Invoke(this, ce);
             if (ce.Cancel) return;
@@ -458,11 +426,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             ActiveEditor = null;
             if (Grid != null && Grid.IsCurrentCellInEditMode) Grid.EndEdit();
-        }
-        public void HideEditor()
-        {
-            ActiveEditor = null;
-            if (Grid != null && Grid.IsCurrentCellInEditMode) Grid.CancelEdit();
         }
 
         public GridViewInfo GetViewInfo() => new GridViewInfo(this);
@@ -548,14 +511,13 @@ namespace DevExpress.XtraGrid.Views.Grid
                     {
                         Name = "col_" + col.FieldName, HeaderText = col.Caption, Tag = col, Visible = col.Visible,
                         Width = Math.Max(col.Width, col.MinWidth), SortMode = DataGridViewColumnSortMode.NotSortable,
-                        ReadOnly = !col.OptionsColumn.AllowEdit || col.OptionsColumn.ReadOnly || col.ColumnEdit is RepositoryItemButtonEdit,
+                        ReadOnly = !col.OptionsColumn.AllowEdit || col.ColumnEdit is RepositoryItemButtonEdit,
                     };
                     if (col.ColumnEdit is RepositoryItemTextEdit te && te.MaxLength > 0) dc.MaxInputLength = te.MaxLength;
                     g.Columns.Add(dc);
                 }
                 g.ColumnHeadersDefaultCellStyle.Alignment = Appearance.HeaderPanel.TextOptions.HAlignment == HorzAlignment.Center
                     ? DataGridViewContentAlignment.MiddleCenter : DataGridViewContentAlignment.MiddleLeft;
-                g.ScrollBars = HorzScrollVisibility == ScrollVisibility.Never ? ScrollBars.Vertical : ScrollBars.Both;
                 g.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
             }
             finally { _sync = false; }
@@ -593,19 +555,19 @@ namespace DevExpress.XtraGrid.Views.Grid
             _focusedRow = _rows.Count > 0 ? 0 : GridControl.InvalidRowHandle;
             if (_focusedColumn == null) _focusedColumn = Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).FirstOrDefault();
             MoveCurrentCell();
-            if (hadSelection) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, GridControl.InvalidRowHandle));
+            if (hadSelection) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
         /// <summary>The rows in SortInfo order; the source itself when nothing sorts it.</summary>
         IList Sorted(IList source)
         {
-            var sorts = SortInfo.Where(s => s.Column != null && s.SortOrder != ColumnSortOrder.None).ToList();
+            var sorts = SortInfo.Where(s => s.Column != null).ToList();
             if (sorts.Count == 0) return source;
             var rows = source.Cast<object>().OrderBy(r => 0);
             foreach (var s in sorts)
             {
                 var field = s.Column.FieldName;
-                rows = s.SortOrder == ColumnSortOrder.Descending ? rows.ThenByDescending(r => ValueOf(r, field)) : rows.ThenBy(r => ValueOf(r, field));
+                rows = rows.ThenBy(r => ValueOf(r, field));
             }
             return rows.ToList();
         }
@@ -685,7 +647,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             var list = new List<KeyValuePair<EditorButton, Rectangle>>();
             int x = cell.Right;
-            foreach (var b in rb.Buttons.Where(b => b.Visible).Reverse())
+            foreach (var b in rb.Buttons.Reverse())
             {
                 x -= ButtonWidth;
                 list.Insert(0, new KeyValuePair<EditorButton, Rectangle>(b, new Rectangle(x, cell.Y + 1, ButtonWidth, cell.Height - 2)));
@@ -724,11 +686,9 @@ namespace DevExpress.XtraGrid.Views.Grid
             app.TextOptions.HAlignment = col.AppearanceCell.TextOptions.HAlignment;
             var value = GetRowCellValue(h, col);
             var cache = new GraphicsCache(e.Graphics) { Deferred = true };
-            RowCellCustomDrawEventArgs args = null;
-            Action paint = () => PaintCell(e.Graphics, bounds, args, col, focusedRow && col == _focusedColumn);
-            args = new RowCellCustomDrawEventArgs(cache, bounds, app, h, col, value, FormatValue(value, col), paint);
+            var args = new RowCellCustomDrawEventArgs(cache, bounds, app, h, col, FormatValue(value, col));
             CustomDrawCell?.Invoke(this, args);
-            if (!args.Handled) args.DefaultDraw();
+            PaintCell(e.Graphics, bounds, args, col, focusedRow && col == _focusedColumn);
             cache.Flush();
             using (var grid = new Pen(g.GridColor))
             {

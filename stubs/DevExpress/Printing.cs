@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -35,69 +34,34 @@ namespace DevExpress.XtraPrinting
     {
         static readonly object FontLock = new object();
 
-        static string[] HeaderLines(GridView view, int page, int pages)
+        static string[] HeaderLines(GridView view)
         {
-            var text = RtfToText(view.OptionsPrint.RtfPageHeader)
-                .Replace("[Date Printed]", DateTime.Now.ToString("d", CultureInfo.CurrentCulture))
-                .Replace("[Time Printed]", DateTime.Now.ToString("t", CultureInfo.CurrentCulture))
-                .Replace("[User Name]", Environment.UserName)
-                .Replace("[Page # of Pages #]", page + " / " + pages)
-                .Replace("[Pages #]", pages.ToString()).Replace("[Page #]", page.ToString());
+            var text = RtfToText(view.OptionsPrint.RtfPageHeader);
             return text.Split('\n').Select(l => l.TrimEnd()).SkipWhile(l => l.Trim() == "").Reverse().SkipWhile(l => l.Trim() == "").Reverse().ToArray();
         }
 
-        /// <summary>Plain text of an RTF string: control words and font/colour tables dropped, \par as new line.
-        /// Text that is not RTF comes back as it is.</summary>
+        /// <summary>Plain text of the RTF page header: control words and the font table dropped, \par as new line.</summary>
         internal static string RtfToText(string rtf)
         {
-            if (string.IsNullOrEmpty(rtf) || !rtf.TrimStart().StartsWith("{\\rtf")) return rtf ?? "";
             var sb = new StringBuilder();
             var skip = new Stack<bool>();
             bool skipping = false;
-            int uc = 1, pendingSkip = 0;
-            Encoding ansi = Encoding.GetEncoding(1252);
-            var bytes = new List<byte>();
-            Action flushBytes = () => { if (bytes.Count > 0) { sb.Append(ansi.GetString(bytes.ToArray())); bytes.Clear(); } };
-            var m = Regex.Matches(rtf, @"\\([a-z]{1,32})(-?\d{1,10})? ?|\\'([0-9a-fA-F]{2})|\\([^a-z])|([{}])|[\r\n]+|(.)", RegexOptions.Singleline);
-            var dropGroups = new HashSet<string> { "fonttbl", "colortbl", "stylesheet", "info", "pict", "header", "footer", "generator", "themedata", "latentstyles", "listtable", "listoverridetable", "rsidtbl", "xmlnstbl", "datastore" };
+            var m = Regex.Matches(rtf, @"\\([a-z]{1,32})(-?\d{1,10})? ?|([{}])|(.)", RegexOptions.Singleline);
             foreach (Match t in m)
             {
-                string word = t.Groups[1].Value, arg = t.Groups[2].Value, hex = t.Groups[3].Value, sym = t.Groups[4].Value, brace = t.Groups[5].Value, ch = t.Groups[6].Value;
+                string word = t.Groups[1].Value, brace = t.Groups[3].Value, ch = t.Groups[4].Value;
                 if (brace == "{") { skip.Push(skipping); continue; }
-                if (brace == "}") { flushBytes(); skipping = skip.Count > 0 && skip.Pop(); continue; }
-                if (hex != "")
-                {
-                    if (pendingSkip > 0) { pendingSkip--; continue; }
-                    if (!skipping) bytes.Add(Convert.ToByte(hex, 16));
-                    continue;
-                }
-                if (ch != "" && pendingSkip > 0) { pendingSkip--; continue; }
+                if (brace == "}") { skipping = skip.Count > 0 && skip.Pop(); continue; }
                 if (word != "")
                 {
-                    if (dropGroups.Contains(word)) { skipping = true; continue; }
-                    if (word == "ansicpg" && arg != "") { try { ansi = Encoding.GetEncoding(int.Parse(arg)); } catch (Exception) { } continue; }
+                    if (word == "fonttbl") { skipping = true; continue; }
                     if (skipping) continue;
-                    flushBytes();
-                    if (word == "par" || word == "line") sb.Append('\n');
-                    else if (word == "tab") sb.Append('\t');
-                    else if (word == "uc") uc = int.Parse(arg == "" ? "1" : arg);
-                    else if (word == "u" && arg != "") { int code = int.Parse(arg); sb.Append((char)(code < 0 ? code + 65536 : code)); pendingSkip = uc; }
+                    if (word == "par") sb.Append('\n');
                     continue;
                 }
-                if (sym != "")
-                {
-                    if (sym == "*") { skipping = true; continue; }
-                    if (skipping) continue;
-                    flushBytes();
-                    if (sym == "\\" || sym == "{" || sym == "}") sb.Append(sym);
-                    else if (sym == "~") sb.Append(' ');
-                    else if (sym == "\n" || sym == "\r") sb.Append('\n');
-                    continue;
-                }
-                if (ch != "" && !skipping) { flushBytes(); sb.Append(ch); }
+                if (ch != "" && !skipping) sb.Append(ch);
             }
-            flushBytes();
-            return sb.ToString().Replace("\r", "");
+            return sb.ToString();
         }
 
         static List<string[]> Cells(GridView view, List<GridColumn> cols)
@@ -125,23 +89,11 @@ namespace DevExpress.XtraPrinting
             }
         }
 
-        static XSize PaperSize(PaperKind kind)
-        {
-            switch (kind)
-            {
-                case PaperKind.A3: return new XSize(842, 1191);
-                case PaperKind.A5: return new XSize(420, 595);
-                case PaperKind.Letter: return new XSize(612, 792);
-                case PaperKind.Legal: return new XSize(612, 1008);
-                default: return new XSize(595, 842);
-            }
-        }
-
         internal static void ToPdf(GridView view, string path)
         {
             lock (FontLock) if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new FontResolver();
             var ps = view.PreparePrinting().PageSettings;
-            var size = PaperSize(ps.PaperKind);
+            var size = new XSize(595, 842); // A4, the paper the plug-in sets
             if (ps.Landscape) size = new XSize(size.Height, size.Width);
             var cols = view.PrintableColumns.ToList();
             var rows = Cells(view, cols);
@@ -152,7 +104,8 @@ namespace DevExpress.XtraPrinting
             double width = size.Width - 2 * margin;
             double total = Math.Max(1, cols.Sum(c => Math.Max(c.Width, c.MinWidth)));
             var widths = cols.Select(c => Math.Max(c.Width, c.MinWidth) * width / total).ToArray();
-            int headerCount = HeaderLines(view, 1, 1).Length;
+            var header = HeaderLines(view);
+            int headerCount = header.Length;
             double tableTop = margin + headerCount * headLineH + (headerCount > 0 ? 8 : 0);
             int perPage = Math.Max(1, (int)((size.Height - margin - tableTop) / rowH) - 1);
             int pages = Math.Max(1, (rows.Count + perPage - 1) / perPage);
@@ -170,7 +123,7 @@ namespace DevExpress.XtraPrinting
                     using (var g = XGraphics.FromPdfPage(page))
                     {
                         double y = margin;
-                        foreach (var line in HeaderLines(view, p + 1, pages))
+                        foreach (var line in header)
                         {
                             g.DrawString(line, headFont, XBrushes.Black, new XRect(margin, y, width, headLineH), XStringFormats.CenterLeft);
                             y += headLineH;
@@ -226,7 +179,7 @@ namespace DevExpress.XtraPrinting
                 for (int i = 0; i < keys.Length; i++) d[keys[i]] = i < vals.Count ? vals[i] : null;
                 return d;
             };
-            var header = HeaderLines(view, 1, 1);
+            var header = HeaderLines(view);
             foreach (var line in header) sheet.Add(row(new object[] { line }));
             if (header.Length > 0) sheet.Add(row(new object[0]));
             sheet.Add(row(cols.Select(c => (object)c.Caption).ToList()));

@@ -2,14 +2,13 @@
 // selection-changed arguments) that the plug-in's grid and editors use. Own code on WinForms/GDI+.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 
 namespace DevExpress.Utils
 {
     public enum DefaultBoolean { True, False, Default }
-    public enum HorzAlignment { Default, Near, Center, Far }
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum HorzAlignment { Default, Center, Far }
+    public enum FormatType { None, Numeric }
 
     public class FormatInfo
     {
@@ -21,7 +20,6 @@ namespace DevExpress.Utils
     {
         public bool UseTextOptions { get; set; }
         public bool UseBackColor { get; set; }
-        public bool UseForeColor { get; set; }
         public bool UseFont { get; set; }
     }
 
@@ -65,11 +63,6 @@ namespace DevExpress.Utils
         internal void Flush() { Deferred = false; foreach (var d in _pending) d(Graphics); _pending.Clear(); }
 
         public void DrawRectangle(Pen pen, Rectangle r) { var p = (Pen)pen.Clone(); Do(g => { g.DrawRectangle(p, r); p.Dispose(); }); }
-        public void FillRectangle(Brush brush, Rectangle r) { var b = (Brush)brush.Clone(); Do(g => { g.FillRectangle(b, r); b.Dispose(); }); }
-        public void FillRectangle(Color color, Rectangle r) => Do(g => { using (var b = new SolidBrush(color)) g.FillRectangle(b, r); });
-        public void DrawLine(Pen pen, Point a, Point b) { var p = (Pen)pen.Clone(); Do(g => { g.DrawLine(p, a, b); p.Dispose(); }); }
-        public void DrawString(string s, Font font, Brush brush, Rectangle r)
-        { var b = (Brush)brush.Clone(); Do(g => { g.DrawString(s, font, b, r); b.Dispose(); }); }
     }
 }
 
@@ -93,7 +86,7 @@ namespace DevExpress.Utils.Paint
                     g.DrawLine(pen, cx - 3, cy + 3, cx + 3, cy - 3);
                 }
             }
-            else if (kind == ButtonPredefines.Combo || kind == ButtonPredefines.DropDown)
+            else if (kind == ButtonPredefines.DropDown)
                 g.FillPolygon(Brushes.Black, new[] { new Point(cx - 4, cy - 2), new Point(cx + 4, cy - 2), new Point(cx, cy + 2) });
             else
                 for (int i = -1; i <= 1; i++) g.FillRectangle(Brushes.Black, cx + i * 4 - 1, cy + 2, 2, 2);
@@ -103,15 +96,9 @@ namespace DevExpress.Utils.Paint
 
 namespace DevExpress.Data
 {
-    public enum ColumnSortOrder { None, Ascending, Descending }
+    public enum ColumnSortOrder { Ascending }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
-    public class SelectionChangedEventArgs : EventArgs
-    {
-        public SelectionChangedEventArgs(CollectionChangeAction action, int controllerRow) { Action = action; ControllerRow = controllerRow; }
-        public CollectionChangeAction Action { get; }
-        /// <summary>The row handle whose selection changed, or an invalid handle for a whole-selection change.</summary>
-        public int ControllerRow { get; }
-    }
+    public class SelectionChangedEventArgs : EventArgs { }
 }

@@ -1,7 +1,6 @@
 // Stand-in for DevExpress's XtraEditors.DXErrorProvider: DXValidationProvider and its validation
 // rules, showing failures through a WinForms ErrorProvider. Own code.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -10,21 +9,16 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors.DXErrorProvider
 {
-    public enum ErrorType { None, Default, Information, Warning, Critical, User1, User2, User3 }
+    public enum ErrorType { Critical }
 
-    public enum ConditionOperator
-    {
-        None, Equals, NotEquals, Between, NotBetween, Less, Greater, GreaterOrEqual, LessOrEqual,
-        BeginsWith, EndsWith, Contains, NotContains, Like, NotLike, IsBlank, IsNotBlank, AnyOf, NotAnyOf
-    }
+    public enum ConditionOperator { IsNotBlank }
 
-    public enum CompareControlOperator { None, Equals, NotEquals, Greater, Less, GreaterOrEqual, LessOrEqual }
+    public enum CompareControlOperator { GreaterOrEqual, LessOrEqual }
 
     public abstract class ValidationRuleBase
     {
         public string ErrorText { get; set; } = string.Empty;
-        public ErrorType ErrorType { get; set; } = ErrorType.Default;
-        public bool CaseSensitive { get; set; }
+        public ErrorType ErrorType { get; set; }
         public abstract bool Validate(Control control, object value);
 
         internal static bool IsBlank(object v) => v == null || v is DBNull || (v is string s && s.Trim().Length == 0);
@@ -40,7 +34,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
                 if (a is IComparable ca && a.GetType() == b.GetType()) return ca.CompareTo(b);
             }
             catch (Exception) { }
-            return string.Compare(Convert.ToString(a), Convert.ToString(b), !CaseSensitive, CultureInfo.CurrentCulture);
+            return string.Compare(Convert.ToString(a), Convert.ToString(b), true, CultureInfo.CurrentCulture);
         }
     }
 
@@ -49,47 +43,16 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 
     public class ConditionValidationRule : ValidationRule
     {
-        public ConditionValidationRule() { }
-        public ConditionValidationRule(ConditionOperator op, object value1) { ConditionOperator = op; Value1 = value1; }
         public ConditionOperator ConditionOperator { get; set; }
-        public object Value1 { get; set; }
-        public object Value2 { get; set; }
 
         public override bool Validate(Control control, object value)
         {
-            string text = Convert.ToString(value, CultureInfo.CurrentCulture) ?? "", v1 = Convert.ToString(Value1) ?? "";
-            var cmp = StringComparison.CurrentCulture;
-            if (!CaseSensitive) cmp = StringComparison.CurrentCultureIgnoreCase;
             switch (ConditionOperator)
             {
-                case ConditionOperator.None: return true;
-                case ConditionOperator.IsBlank: return IsBlank(value);
                 case ConditionOperator.IsNotBlank: return !IsBlank(value);
-                case ConditionOperator.Equals: return Compare(value, Value1) == 0;
-                case ConditionOperator.NotEquals: return Compare(value, Value1) != 0;
-                case ConditionOperator.Less: return Compare(value, Value1) < 0;
-                case ConditionOperator.Greater: return Compare(value, Value1) > 0;
-                case ConditionOperator.LessOrEqual: return Compare(value, Value1) <= 0;
-                case ConditionOperator.GreaterOrEqual: return Compare(value, Value1) >= 0;
-                case ConditionOperator.Between: return Compare(value, Value1) >= 0 && Compare(value, Value2) <= 0;
-                case ConditionOperator.NotBetween: return !(Compare(value, Value1) >= 0 && Compare(value, Value2) <= 0);
-                case ConditionOperator.BeginsWith: return text.StartsWith(v1, cmp);
-                case ConditionOperator.EndsWith: return text.EndsWith(v1, cmp);
-                case ConditionOperator.Contains: return text.IndexOf(v1, cmp) >= 0;
-                case ConditionOperator.NotContains: return text.IndexOf(v1, cmp) < 0;
-                case ConditionOperator.Like: return LikeToRegex(v1).IsMatch(text);
-                case ConditionOperator.NotLike: return !LikeToRegex(v1).IsMatch(text);
-                case ConditionOperator.AnyOf: return AsList(Value1).Any(x => Compare(value, x) == 0);
-                case ConditionOperator.NotAnyOf: return !AsList(Value1).Any(x => Compare(value, x) == 0);
             }
             return true;
         }
-
-        static IEnumerable<object> AsList(object v) => v is IEnumerable e && !(v is string) ? e.Cast<object>() : new[] { v };
-
-        System.Text.RegularExpressions.Regex LikeToRegex(string pattern) =>
-            new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$",
-                CaseSensitive ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase);
     }
 
     /// <summary>Compares the validated editor's value with another control's value.</summary>
@@ -105,10 +68,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
             if (c == null) return true; // a blank side is the IsNotBlank rule's business
             switch (CompareControlOperator)
             {
-                case CompareControlOperator.Equals: return c == 0;
-                case CompareControlOperator.NotEquals: return c != 0;
-                case CompareControlOperator.Greater: return c > 0;
-                case CompareControlOperator.Less: return c < 0;
                 case CompareControlOperator.GreaterOrEqual: return c >= 0;
                 case CompareControlOperator.LessOrEqual: return c <= 0;
             }
@@ -124,8 +83,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         readonly List<Control> _invalid = new List<Control>();
         ErrorProvider _errors;
 
-        public DXValidationProvider() { }
-        public DXValidationProvider(IContainer container) : this() { container?.Add(this); }
+        public DXValidationProvider(IContainer container) { container?.Add(this); }
 
         public void SetValidationRule(Control control, ValidationRuleBase rule)
         {
@@ -136,7 +94,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 
         public ValidationRuleBase GetValidationRule(Control control) => control != null && _rules.TryGetValue(control, out var r) ? r : null;
         public void SetIconAlignment(Control control, ErrorIconAlignment alignment) { _align[control] = alignment; _errors?.SetIconAlignment(control, alignment); }
-        public IList<Control> GetInvalidControls() => _invalid.ToList();
 
         /// <summary>The text of the failed rule on the control, or empty.</summary>
         public string GetError(Control control) => _invalid.Contains(control) ? _rules[control].ErrorText ?? "" : "";
