@@ -95,8 +95,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         public ValidationRuleBase GetValidationRule(Control control) => control != null && _rules.TryGetValue(control, out var r) ? r : null;
         public void SetIconAlignment(Control control, ErrorIconAlignment alignment) { _align[control] = alignment; _errors?.SetIconAlignment(control, alignment); }
 
-        /// <summary>The text of the failed rule on the control, or empty.</summary>
-        public string GetError(Control control) => _invalid.Contains(control) ? _rules[control].ErrorText ?? "" : "";
+        public IList<Control> GetInvalidControls() => _invalid.ToList();
 
         public bool Validate()
         {

@@ -87,7 +87,9 @@ namespace fenmeLia.Tests
                     dtStart.EditValue = start;
                     dtEnd.EditValue = end;
                     window.Field<Button>("getDataButton").PerformClick();
-                    return window.Field<DXValidationProvider>(provider).GetError(provider == "dxValidationProvider1" ? (Control)dtStart : dtEnd);
+                    var validation = window.Field<DXValidationProvider>(provider);
+                    var control = provider == "dxValidationProvider1" ? (Control)dtStart : dtEnd;
+                    return validation.GetInvalidControls().Contains(control) ? validation.GetValidationRule(control).ErrorText : "";
                 });
 
                 Assert.Equal("Başlangıç ve bitiş tarihi girişi zorunludur.", list("dxValidationProvider1", null, DateTime.Today));
