@@ -34,7 +34,7 @@ namespace BankService
             // The plug-in reads the answers with Newtonsoft's default (exact) property names.
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
 
-            var port = PortFrom(args) ?? Environment.GetEnvironmentVariable("BANKSERVICE_PORT") ?? builder.Configuration["BankService:Port"] ?? "15080";
+            var port = PortFrom(args) ?? builder.Configuration["BankService:Port"];
             var clientId = builder.Configuration["BankService:ClientId"];
             var clientSecret = builder.Configuration["BankService:ClientSecret"];
             var data = BankData.Load(Path.Combine(AppContext.BaseDirectory, "Data"), DateTime.Today);
@@ -65,12 +65,9 @@ namespace BankService
                 return Results.Json(new { access_token = token, token_type = "bearer", expires_in = 86400 });
             });
 
-            app.MapPost("/api/auth/UserMatch", async (HttpRequest req) =>
+            app.MapPost("/api/auth/UserMatch", (HttpRequest req) =>
             {
-                var token = BearerToken(req);
-                if (string.IsNullOrEmpty(token))
-                    token = (await ReadJson(req))?["TokenId"]?.ToString();
-                if (!IsIssued(token))
+                if (!IsIssued(BearerToken(req)))
                     return Results.Json(new { Success = false, Message = "Oturum doğrulanamadı: geçersiz token.", ErrorScope = "Auth" }, statusCode: 401);
                 return Results.Json(new { Success = true, Message = "Kullanıcı doğrulandı." });
             });
@@ -93,11 +90,8 @@ namespace BankService
             {
                 var body = await ReadJson(req);
                 var currency = Str(body, "PresentCurrency");
-                var target = Str(body, "TargetCurrency") ?? "YTL";
                 if (!TryDate(Str(body, "DateOfExchangeRate"), out var day))
                     return Results.Json(new { Message = "DateOfExchangeRate okunamadı." }, statusCode: 400);
-                if (target != "YTL" && target != "TRY" && target != "TL")
-                    return Results.Json(new { Message = "Yalnızca TL karşılığı verilir." }, statusCode: 400);
                 var rate = data.Rate(currency, day);
                 if (rate == null)
                     return Results.Json(new { Message = $"{currency} için {day:yyyy-MM-dd} kuru yok." }, statusCode: 404);

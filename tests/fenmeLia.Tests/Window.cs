@@ -11,6 +11,7 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid.Views.Grid;
 using fenmeLia.Models;
 using fenmeLia.Process;
+using NAF.Dialog;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -215,13 +216,13 @@ namespace fenmeLia.Tests
         });
 
         /// <summary>
-        /// Presses a button of a code cell's editor; a lookup it opens picks the row whose first
-        /// field is the given code.
+        /// Presses a button of a code cell's editor. In a lookup it opens, picks the row whose
+        /// first field is the given code and presses OK, or presses Cancel when no row has it.
         /// </summary>
         public void Press(string uniqueId, string field, ButtonPredefines kind, string pick = null)
         {
-            NAF.Dialog.NetsisLookUpDialog.AutoPick = table => table.Rows.Cast<System.Data.DataRow>().ToList().FindIndex(r => r[0].ToString() == pick);
             var handle = Handle(uniqueId);
+            var done = false;
             Ui.Post(() =>
             {
                 Grid.FocusedRowHandle = handle;
@@ -229,8 +230,24 @@ namespace fenmeLia.Tests
                 Grid.ShowEditor();
                 var editor = Grid.ActiveEditor as ButtonEdit;
                 editor?.PerformClick(editor.Properties.Buttons.First(b => b.Kind == kind));
+                done = true;
             });
-            Ui.Call(() => { });
+            if (pick == null)
+            {
+                Ui.Call(() => { });
+                return;
+            }
+            NetsisLookUpDialog lookUp = null;
+            Ui.Until(() => done || (lookUp = Application.OpenForms.OfType<NetsisLookUpDialog>().FirstOrDefault(f => f.Visible)) != null, "the lookup");
+            if (lookUp != null)
+                Ui.Call(() =>
+                {
+                    var grid = lookUp.Controls.OfType<DataGridView>().Single();
+                    var row = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells[0].Value?.ToString() == pick);
+                    if (row != null) grid.CurrentCell = row.Cells[0];
+                    ((Button)(row != null ? lookUp.AcceptButton : lookUp.CancelButton)).PerformClick();
+                });
+            Ui.Until(() => done, "the pressed button");
         }
 
         public void Click(string button) => Ui.Post(() => Field<Button>(button).PerformClick());

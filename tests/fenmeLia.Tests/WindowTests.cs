@@ -327,9 +327,10 @@ namespace fenmeLia.Tests
                 Assert.True(menuOn("TX1005"));
 
                 window.Menu("fisDegistirToolStripMenuItem");
-                Ui.Until(() => NetsisFormWindow.LastMode == "ChangeRecord", "the ERP form");
-                Assert.Equal((37, 15), (NetsisFormWindow.LastFormCode, NetsisFormWindow.LastType));
-                Assert.Equal(new[] { "1", "BNK01", window.Row("TX1005").ErpFicheNo }, NetsisFormWindow.LastParameters);
+                var erpForm = Ui.Dialog<NetsisFormWindow>();
+                Assert.Equal(new[] { "Form kodu: 37", "Tip: 15", "Mod: ChangeRecord", "Parametreler:", "  1", "  BNK01", "  " + window.Row("TX1005").ErpFicheNo },
+                    Ui.Call(() => erpForm.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray()));
+                Ui.Call(() => erpForm.Close());
             }
         }
 

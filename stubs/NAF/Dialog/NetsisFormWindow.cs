@@ -2,39 +2,27 @@
 // host). Here a plain window names the form code, type, mode and parameters it was asked for.
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace NAF.Dialog
 {
     public class NetsisFormWindow : Form
     {
-        public static int? LastFormCode { get; private set; }
-        public static int? LastType { get; private set; }
-        public static IList<string> LastParameters { get; private set; }
-        public static string LastMode { get; private set; }
-
         /// <summary>Opens (modelessly) the window standing for ERP form <paramref name="formCode"/>.</summary>
-        public static void Show(int formCode, int type, IList<string> parameters, string mode)
-        {
-            LastFormCode = formCode;
-            LastType = type;
-            LastParameters = (parameters ?? new List<string>()).ToList();
-            LastMode = mode;
-            new NetsisFormWindow().Show();
-        }
+        public static void Show(int formCode, int type, IList<string> parameters, string mode) =>
+            new NetsisFormWindow(formCode, type, parameters ?? new List<string>(), mode).Show();
 
-        private NetsisFormWindow()
+        private NetsisFormWindow(int formCode, int type, IList<string> parameters, string mode)
         {
-            Text = "ERP formu " + LastFormCode;
+            Text = "ERP formu " + formCode;
             Size = new Size(420, 260);
             StartPosition = FormStartPosition.CenterParent;
             var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
-            list.Items.Add("Form kodu: " + LastFormCode);
-            list.Items.Add("Tip: " + LastType);
-            list.Items.Add("Mod: " + LastMode);
+            list.Items.Add("Form kodu: " + formCode);
+            list.Items.Add("Tip: " + type);
+            list.Items.Add("Mod: " + mode);
             list.Items.Add("Parametreler:");
-            foreach (var p in LastParameters) list.Items.Add("  " + p);
+            foreach (var p in parameters) list.Items.Add("  " + p);
             Controls.Add(list);
         }
     }

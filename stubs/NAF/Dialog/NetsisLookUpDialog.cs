@@ -13,17 +13,13 @@ namespace NAF.Dialog
 {
     public class NetsisLookUpDialog : Form
     {
-        /// <summary>For tests: when set, it is given the loaded rows and returns the index of the
-        /// row to pick (null = nothing chosen) instead of showing the dialog.</summary>
-        public static Func<DataTable, int?> AutoPick { get; set; }
-
         private readonly DataTable _table;
         private readonly DataView _view;
         private readonly DataGridView _grid;
         private readonly TextBox _filter;
 
         /// <summary>Index (into the loaded table) of the row the user chose, or null.</summary>
-        public int? ChosenRow { get; private set; }
+        private int? _chosenRow;
 
         /// <summary>Opens the lookup modally; returns {"result_Data": "value"} or null when nothing is chosen.</summary>
         public static string Show(NetsisNetLookUp lookUp, string connectionString)
@@ -35,13 +31,10 @@ namespace NAF.Dialog
 
             var table = LoadRows(lookUp, connectionString);
             int? row;
-            if (AutoPick != null)
-                row = AutoPick(table);
-            else
-                using (var dialog = new NetsisLookUpDialog(lookUp, table))
-                    row = dialog.ShowDialog() == DialogResult.OK ? dialog.ChosenRow : null;
+            using (var dialog = new NetsisLookUpDialog(lookUp, table))
+                row = dialog.ShowDialog() == DialogResult.OK ? dialog._chosenRow : null;
 
-            if (row == null || row < 0 || row >= table.Rows.Count) return null;
+            if (row == null) return null;
             var value = table.Rows[row.Value][lookUp.ReturnIndex - 1];
             return "{\"result_Data\": " + (value == DBNull.Value ? "null" : JsonString(Convert.ToString(value))) + "}";
         }
@@ -133,7 +126,7 @@ namespace NAF.Dialog
         {
             var item = _grid.CurrentRow?.DataBoundItem as DataRowView;
             if (item == null) return;
-            ChosenRow = _table.Rows.IndexOf(item.Row);
+            _chosenRow = _table.Rows.IndexOf(item.Row);
             DialogResult = DialogResult.OK;
         }
 
