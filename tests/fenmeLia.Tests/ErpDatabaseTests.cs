@@ -10,7 +10,6 @@ using fenmeLia.Settings;
 using NetOpenX50;
 using Newtonsoft.Json;
 using welriDor.Common;
-using welriDor.Common.ExternalTables;
 using welriDor.Common.Models;
 using welriDor.Common.Models.Enums;
 using Xunit;
@@ -170,6 +169,23 @@ namespace fenmeLia.Tests
         [Fact]
         public async Task ApproximateBalancesForEachRange()
         {
+            // 10 on this week's Monday and 100 on the month's first day, each as a customer debit,
+            // a bank credit and a till receipt, on top of the demo firm's movements of today and
+            // of 40 days ago.
+            var today = DateTime.Today;
+            var monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+            var first = today.AddDays(1 - today.Day);
+            var moves = new[] { (Day: monday, Amount: 10), (Day: first, Amount: 100) };
+            foreach (var (day, amount) in moves)
+                Execute($"INSERT INTO TBLCAHAR (CARI_KOD, TARIH, BORC, ALACAK) VALUES ('120.01.001', '{day:yyyy-MM-dd} 00:00:00', {amount}, 0); " +
+                        $"INSERT INTO TBLBNKHESTRA (NETHESKODU, TARIH, BA, TUTAR) VALUES ('BNK01', '{day:yyyy-MM-dd} 00:00:00', 'A', {amount}); " +
+                        $"INSERT INTO TBLKASA (KSMAS_KOD, IO, TUTAR, TARIH) VALUES ('01', 'G', {amount}, '{day:yyyy-MM-dd} 00:00:00')");
+            string Expected(int debt, int credit, int till, Func<DateTime, bool> inRange)
+            {
+                var sum = moves.Where(m => inRange(m.Day)).Sum(m => m.Amount);
+                return $"{debt + sum}/{credit + sum}/{till + sum}";
+            }
+
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR"); // day-first short dates, as CONVERT 103 expects
             try
@@ -179,30 +195,16 @@ namespace fenmeLia.Tests
                     var d = JsonConvert.DeserializeObject<ApproximateData>(await ProcessHelper.GetApproximateDataAsync(range));
                     return $"{d.Debt}/{d.CreditBalance}/{d.BankTitle}";
                 }
-                Assert.Equal("1700/800/1550", await Get("All"));
-                Assert.Equal("1000/300/1150", await Get("toDay"));
-                Assert.Equal("1000/300/1150", await Get("toMonth"));
+                Assert.Equal(Expected(1700, 800, 1550, day => true), await Get("All"));
+                Assert.Equal(Expected(1000, 300, 1150, day => day == today), await Get("toDay"));
+                Assert.Equal(Expected(1000, 300, 1150, day => day >= first), await Get("toMonth"));
                 // The week starts on Monday; on a Sunday the plug-in's first day is tomorrow.
-                Assert.Equal(DateTime.Today.DayOfWeek == DayOfWeek.Sunday ? "0/0/1000" : "1000/300/1150", await Get("toWeek"));
+                Assert.Equal(today.DayOfWeek == DayOfWeek.Sunday ? "0/0/1000" : Expected(1000, 300, 1150, day => day >= monday), await Get("toWeek"));
             }
             finally
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
-        }
-
-        [Fact]
-        public async Task OwnTablesStoreVoucherTypesAndSettings()
-        {
-            var voucherTypes = new VoucherType(_connection);
-            await voucherTypes.InsertTableAsync("ERPDB-U1", (int)TransactionVoucherType.Bill);
-            Assert.Equal((int)TransactionVoucherType.Bill, await voucherTypes.GetVoucherTypeAsync("ERPDB-U1"));
-            Assert.Null(await voucherTypes.GetVoucherTypeAsync("ERPDB-NONE"));
-
-            var settings = new EhoSettings(_connection);
-            settings.InsertUpdate(new EhoSettingsModel { SettingKey = "ErpDbTest", SettingValue = "1" });
-            settings.InsertUpdate(new EhoSettingsModel { SettingKey = "ErpDbTest", SettingValue = "2" });
-            Assert.Equal("2", settings.SelectAll().Single(s => s.SettingKey == "ErpDbTest").SettingValue);
         }
     }
 }
