@@ -292,7 +292,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public object GetRowCellValue(int rowHandle, GridColumn column) => column == null ? null : GetRowCellValue(rowHandle, column.FieldName);
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
 
-        /// <summary>Writes through the row object's property and raises CellValueChanged for a field that has a column.</summary>
+        /// <summary>Writes through the row object's property, repaints the row and raises CellValueChanged for a field that has a column.</summary>
         public void SetRowCellValue(int rowHandle, string fieldName, object value)
         {
             var row = GetRow(rowHandle);
@@ -302,6 +302,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             pd.SetValue(row, v);
             var col = Columns[fieldName];
             RefreshRowCell(rowHandle, col);
+            InvalidateRow(rowHandle); // DevExpress repaints the whole row: its colours may follow the new value
             if (col != null) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, col));
         }
         public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }

@@ -198,8 +198,8 @@ namespace fenmeLia.Tests
                 Assert.Equal(Expected(1700, 800, 1550, day => true), await Get("All"));
                 Assert.Equal(Expected(1000, 300, 1150, day => day == today), await Get("toDay"));
                 Assert.Equal(Expected(1000, 300, 1150, day => day >= first), await Get("toMonth"));
-                // The week starts on Monday; on a Sunday the plug-in's first day is tomorrow.
-                Assert.Equal(today.DayOfWeek == DayOfWeek.Sunday ? "0/0/1000" : Expected(1000, 300, 1150, day => day >= monday), await Get("toWeek"));
+                // The week starts on the Monday of the week that holds today, Sundays included.
+                Assert.Equal(Expected(1000, 300, 1150, day => day >= monday), await Get("toWeek"));
             }
             finally
             {

@@ -815,8 +815,8 @@ namespace fenmeLia.Process
             DateTime firstDayOfTheMonth = new DateTime(date.Year, date.Month, 1);
             DateTime lastDayOfTheMonth = firstDayOfTheMonth.AddMonths(1)
                                                            .AddDays(-1);
-            // The week starts on Monday: on a Wednesday DayOfWeek is 3, so AddDays(-2).
-            String firsDayOfTheWeek = date.AddDays(1 - (int)date.DayOfWeek)
+            // The week starts on Monday: on a Wednesday DayOfWeek is 3, so AddDays(-2); on a Sunday (0), AddDays(-6).
+            String firsDayOfTheWeek = date.AddDays(-(((int)date.DayOfWeek + 6) % 7))
                                           .ToShortDateString();
             String lastDayOfTheWeek = date.AddDays(6)
                                           .ToShortDateString();
