@@ -183,9 +183,6 @@ namespace fenmeLia.Tests
         public List<NetsisAccountSummaryData> Rows =>
             Ui.Call(() => Enumerable.Range(0, Grid.DataRowCount).Select(i => (NetsisAccountSummaryData)Grid.GetRow(i)).ToList());
 
-        public int Handle(Func<NetsisAccountSummaryData, bool> which) =>
-            Rows.FindIndex(r => which(r));
-
         /// <summary>
         /// Sets the date range (days back from today) and presses "Listele", then waits for the rows.
         /// </summary>
@@ -203,7 +200,7 @@ namespace fenmeLia.Tests
 
         public NetsisAccountSummaryData Row(string uniqueId) => Rows.Single(r => r.UniqueId == uniqueId);
 
-        public int Handle(string uniqueId) => Handle(r => r.UniqueId == uniqueId);
+        public int Handle(string uniqueId) => Rows.FindIndex(r => r.UniqueId == uniqueId);
 
         /// <summary>
         /// Leaves exactly the given rows selected, as ticking their boxes does.
