@@ -28,7 +28,7 @@ namespace fenmeLia
             string gridColumnFilter = gridView.ActiveFilterString;
 
             gridView.ClearColumnsFilter();
-            foreach (var x in bankAccountTransactionResponse?.Data)
+            foreach (var x in bankAccountTransactionResponse?.Data ?? new List<BankAccountTransaction>())
             {
                 string erpFicheNo = await ProcessHelper.GetFicheNoByUniqueIdAsync(x.Id, x.TransactionVoucherType, x.Type);
 
@@ -375,9 +375,9 @@ namespace fenmeLia
                 account.VoucherType = (int)TransactionVoucherType.HavaleEft;
                 account.ErpBankCode = string.Empty;
                 account.ErpCustomerCode = string.Empty;
-                // An existing ERP document number is kept. Otherwise the bank's full document
-                // number is used.
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? account.BankDekontNo : account.DekontNo;
+                // An existing ERP document number is kept. Otherwise the bank's document number is
+                // used, cut to 15 characters as in binding.
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
                 var erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Description, TransactionVoucherType.HavaleEft);
                 var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Currency, account.Description, TransactionVoucherType.HavaleEft, _netHesCode);
                 // Status here depends only on the bank and customer match. The project,

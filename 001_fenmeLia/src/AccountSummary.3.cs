@@ -41,9 +41,9 @@ namespace fenmeLia
                 // with neither code.
                 account.ErpCustomerCode = string.Empty;
                 account.ErpBankCode = string.Empty;
-                // Keeps an existing DekontNo and falls back to BankDekontNo only when it is null
-                // or empty.
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? account.BankDekontNo : account.DekontNo;
+                // Keeps an existing DekontNo and falls back to BankDekontNo, cut to 15 characters,
+                // only when it is null or empty.
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
 
                 var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban,
                     account.ReceiverAccountNo, account.Currency, account.Description,
@@ -85,7 +85,7 @@ namespace fenmeLia
                 account.VoucherType = (int)voucherType;
                 account.ErpBankCode = string.Empty;
                 account.ErpCustomerCode = string.Empty;
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? account.BankDekontNo : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
 
                 gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", account.ErpCustomerCode);
                 gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);
@@ -168,7 +168,7 @@ namespace fenmeLia
 
                 account.HasVoucherTypeChanged = true;
                 account.VoucherType = (int)voucherType;
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? account.BankDekontNo : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
 
                 gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
                 gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);

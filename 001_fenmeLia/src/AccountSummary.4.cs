@@ -29,8 +29,8 @@ namespace fenmeLia
                 return;
             var accountHolder = _accountInfo;
             // Precondition: the combo texts must match a loaded account, or First throws.
-            // _accountInfo is replaced before the ERP checks, so save and PDF actions use this
-            // account even when the load stops below.
+            // _accountInfo is replaced before the ERP checks; a load that stops below puts the
+            // listed account back, so save and PDF actions stay on the rows shown.
             _accountInfo = _accountInformationList.First(x => x.Iban == accountSelectorComboBox.Text && x.BankName == bankSelectorComboBox.Text);
             var accountNoResult = await ProcessHelper.ControlAccountNoAsync(_accountInfo.AccountNo, _accountInfo.Currency);
             var ibanResult = await ProcessHelper.ControlIbanAsync(_accountInfo.Iban, _accountInfo.Currency);
@@ -38,6 +38,7 @@ namespace fenmeLia
             // on either one is enough to continue.
             if (ibanResult == accountNoResult && !ibanResult)
             {
+                _accountInfo = accountHolder;
                 InfoMessage.Show("Seçmiş olduğunuz hesaba ait IBAN veya Hesap Numarası tanımı ERP banka hesapları arasında bulunamamıştır. Banka hesap kartlarını kontrolü sonrasında işleminize devam edebilirsiniz.");
                 return;
             }
@@ -55,6 +56,7 @@ namespace fenmeLia
             // hidden before the message.
             if (_bankAccountTransactionResponse == null || _bankAccountTransactionResponse?.Data == null)
             {
+                _accountInfo = accountHolder;
                 ProcessHelper.LoadingScreen.HideScreen();
                 InfoMessage.Show("İşleminizi gerçekleştiremiyoruz. Lütfen daha sonra tekrar deneyiniz. ");
                 return;

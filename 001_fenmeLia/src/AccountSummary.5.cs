@@ -46,7 +46,9 @@ namespace fenmeLia
                 // The selection checkbox column is left out of exported files.
                 gridView.OptionsSelection.ShowCheckBoxSelectorInPrintExport = DefaultBoolean.False;
 
-                gridView.OptionsPrint.RtfPageHeader = gridView.OptionsPrint.RtfPageHeader.Replace("dtStart", dtStart.Text).Replace("dtEnd", dtEnd.Text);
+                // The dates fill the header for this export only; the template comes back after it.
+                var rtfPageHeader = gridView.OptionsPrint.RtfPageHeader;
+                gridView.OptionsPrint.RtfPageHeader = rtfPageHeader.Replace("dtStart", dtStart.Text).Replace("dtEnd", dtEnd.Text);
                 gridView.OptionsPrint.EnableAppearanceOddRow = true;
                 // Print options stay on the view, so the PDF hides the IBAN, code, fiche type and
                 // status columns here. The Excel export turns them back on.
@@ -66,6 +68,7 @@ namespace fenmeLia
                 {
                     ProcessHelper.Log.Write($"Exception: {exception.Message}", LogStatus.Error, nameof(SaveAsPdfButton_Click));
                 }
+                gridView.OptionsPrint.RtfPageHeader = rtfPageHeader;
             }
         }
 
@@ -81,7 +84,8 @@ namespace fenmeLia
 
                 gridView.OptionsSelection.ShowCheckBoxSelectorInPrintExport = DefaultBoolean.False;
 
-                gridView.OptionsPrint.RtfPageHeader = gridView.OptionsPrint.RtfPageHeader.Replace("dtStart", dtStart.Text).Replace("dtEnd", dtEnd.Text);
+                var rtfPageHeader = gridView.OptionsPrint.RtfPageHeader;
+                gridView.OptionsPrint.RtfPageHeader = rtfPageHeader.Replace("dtStart", dtStart.Text).Replace("dtEnd", dtEnd.Text);
                 gridView.OptionsPrint.EnableAppearanceOddRow = true;
                 // These columns are switched back on explicitly because an earlier PDF export may
                 // have left them hidden.
@@ -99,6 +103,7 @@ namespace fenmeLia
                 {
                     ProcessHelper.Log.Write($"Exception: {exception.Message}", LogStatus.Error, nameof(SaveAsExcel_Click));
                 }
+                gridView.OptionsPrint.RtfPageHeader = rtfPageHeader;
             }
         }
 
@@ -113,11 +118,9 @@ namespace fenmeLia
                 if (cellInfo != null)
                 {
                     // The context menu opens at the bottom-right corner of the focused cell. The
-                    // cell bounds are relative to the grid, so the point is offset by the form's
-                    // Location.
+                    // cell bounds are relative to the grid, so the menu is shown relative to it.
                     var position = new Point(cellInfo.Bounds.Right, cellInfo.Bounds.Bottom);
-                    position.Offset(Location);
-                    grdAccountSummary.ContextMenuStrip.Show(position);
+                    grdAccountSummary.ContextMenuStrip.Show(grdAccountSummary, position);
                 }
             }
         }
@@ -400,6 +403,7 @@ namespace fenmeLia
                 if (form.selectedCheckBills.Exists(x => x.Currency != accountCurrency && x.DovCinsi != accountCurrency))
                 {
                     InfoMessage.Show("Hareket para birimi ile Çek/Senet para birimi uyuşmamaktadır.");
+                    form.Dispose();
                     return;
                 }
 
@@ -414,6 +418,7 @@ namespace fenmeLia
                     if (totalCheckBillAmount != Math.Abs(accountSummaryItem.Amount) && form.selectedCheckBills.Count > 0)
                     {
                         InfoMessage.Show("Hareket tutarı ile Çek/Senet tutarı uyuşmamaktadır.");
+                        form.Dispose();
                         return;
                     }
                 }
@@ -444,7 +449,7 @@ namespace fenmeLia
             // Changing the slip type needs at least one selected row. Inspecting or changing a
             // fiche needs a focused row with a fiche number that is not a SafeDeposit.
             changeSlipTypeMenuItem.Enabled = gridView.SelectedRowsCount != 0;
-            var enableMenu = !string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo").ToString())
+            var enableMenu = !string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo")?.ToString())
                              && Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType")) !=
                              (int)TransactionVoucherType.SafeDeposit;
             ficInceleToolStripMenuItem.Enabled = enableMenu;

@@ -645,6 +645,7 @@ namespace fenmeLia
             this.gridView.Appearance.HeaderPanel.Options.UseTextOptions = true;
             this.gridView.Appearance.HeaderPanel.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Center;
             this.gridView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] {
+            this.colUniqueId,
             this.colDate,
             this.colDescription,
             this.colStringAmount,
@@ -1424,6 +1425,8 @@ namespace fenmeLia
             ((System.ComponentModel.ISupportInitialize)(this.getErpCheckBillNoRepoItemButtonEdit)).EndInit();
 
             ((System.ComponentModel.ISupportInitialize)(this.getErpSafeDepositCodeRepoItemButtonEdit)).EndInit();
+
+            ((System.ComponentModel.ISupportInitialize)(this.colDekontNoRepoItemTextEdit)).EndInit();
 
             ((System.ComponentModel.ISupportInitialize)(this.grdAccountSummary)).EndInit();
 

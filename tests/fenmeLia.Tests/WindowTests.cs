@@ -44,6 +44,15 @@ namespace fenmeLia.Tests
         }
 
         [Fact]
+        public void OpeningOnAnAccountTheServiceRefusesShowsAnEmptyList()
+        {
+            using (var window = new Window(settings: s => s["Accounts"][0]["AccountId"] = "ACC99"))
+            {
+                Assert.Empty(window.Rows);
+            }
+        }
+
+        [Fact]
         public void OpeningWithTheErpModulesOffHidesTheirColumns()
         {
             using (var window = new Window(erpFlagsOff: true))
@@ -112,6 +121,12 @@ namespace fenmeLia.Tests
                 });
                 window.Click("getDataButton");
                 Assert.StartsWith("Seçmiş olduğunuz hesaba ait IBAN veya Hesap Numarası tanımı ERP banka hesapları arasında bulunamamıştır.", Ui.Answer());
+                var listed = window.Rows[0].UniqueId;
+                var receipt = Path.Combine(Path.GetTempPath() + "welriDor", $"Dekont-{listed}.pdf");
+                File.Delete(receipt);
+                Ui.Call(() => window.Grid.FocusedRowHandle = 0);
+                window.Menu("viewDekontPdfMenuItem");
+                Ui.Until(() => File.Exists(receipt), "the listed row's receipt");
 
                 window.Bank.Dispose();
                 Ui.Call(() => window.Field<ComboBox>("accountSelectorComboBox").SelectedIndex = 0);
@@ -333,6 +348,16 @@ namespace fenmeLia.Tests
                 Assert.Equal(new[] { "Form kodu: 37", "Tip: 15", "Mod: ChangeRecord", "Parametreler:", "  1", "  BNK01", "  " + window.Row("TX1005").ErpFicheNo },
                     Ui.Call(() => erpForm.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray()));
                 Ui.Call(() => erpForm.Close());
+
+                window.List(120, 90);
+                Assert.False(Ui.Call(() =>
+                {
+                    var menu = window.Field<ContextMenuStrip>("contextMenuStrip1");
+                    menu.Show(window.Form.grdAccountSummary, System.Drawing.Point.Empty);
+                    var on = window.Field<ToolStripMenuItem>("ficInceleToolStripMenuItem").Enabled;
+                    menu.Close();
+                    return on;
+                }));
             }
         }
 
@@ -382,6 +407,16 @@ namespace fenmeLia.Tests
                     Assert.All(window.Rows, r => Assert.Contains(r.Description, xml));
                     Assert.Contains(DateTime.Today.AddDays(-89).ToString("dd.MM.yyyy"), xml);
                 }
+
+                var again = Path.Combine(Path.GetTempPath(), "fenmeLia-export-30.xlsx");
+                File.Delete(again);
+                window.List(30);
+                window.Click("saveAsExcelButton");
+                Ui.SaveAs(again);
+                Ui.Until(() => File.Exists(again), "the second workbook");
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(again))
+                using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+                    Assert.Contains(DateTime.Today.AddDays(-30).ToString("dd.MM.yyyy"), sheet.ReadToEnd());
             }
         }
 

@@ -531,8 +531,8 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -815,10 +815,11 @@ namespace fenmeLia.Process
             DateTime firstDayOfTheMonth = new DateTime(date.Year, date.Month, 1);
             DateTime lastDayOfTheMonth = firstDayOfTheMonth.AddMonths(1)
                                                            .AddDays(-1);
-            // The week starts on Monday: on a Wednesday DayOfWeek is 3, so AddDays(-2); on a Sunday (0), AddDays(-6).
+            // The week runs Monday to Sunday: on a Wednesday DayOfWeek is 3, so AddDays(-2) and
+            // AddDays(4); on a Sunday (0), AddDays(-6) and AddDays(0).
             String firsDayOfTheWeek = date.AddDays(-(((int)date.DayOfWeek + 6) % 7))
                                           .ToShortDateString();
-            String lastDayOfTheWeek = date.AddDays(6)
+            String lastDayOfTheWeek = date.AddDays(6 - (((int)date.DayOfWeek + 6) % 7))
                                           .ToShortDateString();
             string whereClause = string.Empty;
             string whereClauseDebtCredit = string.Empty;
@@ -1232,8 +1233,8 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -1320,8 +1321,8 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -1550,9 +1551,9 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(dekont)) Marshal.ReleaseComObject(dekont);
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (dekont != null && Marshal.IsComObject(dekont)) Marshal.ReleaseComObject(dekont);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -1768,9 +1769,9 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(bankavirman)) Marshal.ReleaseComObject(bankavirman);
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (bankavirman != null && Marshal.IsComObject(bankavirman)) Marshal.ReleaseComObject(bankavirman);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -1956,9 +1957,9 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(dekCekSen)) Marshal.ReleaseComObject(dekCekSen);
-                if (Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (dekCekSen != null && Marshal.IsComObject(dekCekSen)) Marshal.ReleaseComObject(dekCekSen);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
@@ -2074,8 +2075,9 @@ namespace fenmeLia.Process
             }
             finally
             {
-                if (Marshal.IsComObject(kasa)) Marshal.ReleaseComObject(kasa);
-                if (Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
+                if (kasa != null && Marshal.IsComObject(kasa)) Marshal.ReleaseComObject(kasa);
+                if (rs != null && Marshal.IsComObject(rs)) Marshal.ReleaseComObject(rs);
+                if (sirket != null && Marshal.IsComObject(sirket)) Marshal.ReleaseComObject(sirket);
                 netsis.FreeNetsisLibrary();
                 if (Marshal.IsComObject(netsis)) Marshal.ReleaseComObject(netsis);
             }
