@@ -397,26 +397,23 @@ namespace fenmeLia.Tests
                 var page = PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Pages[0];
                 Assert.True(page.Width.Point > page.Height.Point);
 
-                window.Click("saveAsExcelButton");
-                Ui.SaveAs(xlsx);
-                Ui.Until(() => File.Exists(xlsx), "the workbook");
-                using (var zip = System.IO.Compression.ZipFile.OpenRead(xlsx))
-                using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+                Func<string, string> exportExcel = path =>
                 {
-                    var xml = sheet.ReadToEnd();
-                    Assert.All(window.Rows, r => Assert.Contains(r.Description, xml));
-                    Assert.Contains(DateTime.Today.AddDays(-89).ToString("dd.MM.yyyy"), xml);
-                }
+                    window.Click("saveAsExcelButton");
+                    Ui.SaveAs(path);
+                    Ui.Until(() => File.Exists(path), "the workbook");
+                    using (var zip = System.IO.Compression.ZipFile.OpenRead(path))
+                    using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+                        return sheet.ReadToEnd();
+                };
+                var xml = exportExcel(xlsx);
+                Assert.All(window.Rows, r => Assert.Contains(r.Description, xml));
+                Assert.Contains(DateTime.Today.AddDays(-89).ToString("dd.MM.yyyy"), xml);
 
                 var again = Path.Combine(Path.GetTempPath(), "fenmeLia-export-30.xlsx");
                 File.Delete(again);
                 window.List(30);
-                window.Click("saveAsExcelButton");
-                Ui.SaveAs(again);
-                Ui.Until(() => File.Exists(again), "the second workbook");
-                using (var zip = System.IO.Compression.ZipFile.OpenRead(again))
-                using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
-                    Assert.Contains(DateTime.Today.AddDays(-30).ToString("dd.MM.yyyy"), sheet.ReadToEnd());
+                Assert.Contains(DateTime.Today.AddDays(-30).ToString("dd.MM.yyyy"), exportExcel(again));
             }
         }
 
