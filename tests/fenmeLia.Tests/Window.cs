@@ -144,7 +144,7 @@ namespace fenmeLia.Tests
             Erp = new ErpServer();
             Bank = new BankServer();
             var dir = Path.GetDirectoryName(new Uri(typeof(AccountSummary).Assembly.CodeBase).LocalPath);
-            var json = JObject.Parse(File.ReadAllText(Path.Combine(StandIn.Root.FullName, "001_fenmeLia", "fenmeLia.settings.json")));
+            var json = JObject.Parse(File.ReadAllText(Path.Combine(StandIn.Root.FullName, "fenmeLia", "fenmeLia.settings.json")));
             json["LoginSettings"]["Connection"] = Bank.BaseUrl;
             json["DbInfo"]["Connection"] = Erp.ConnectionString;
             settings?.Invoke(json);
