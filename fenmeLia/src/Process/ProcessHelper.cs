@@ -86,7 +86,7 @@ namespace fenmeLia.Process
                 try
                 {
                     var logoCcClientId = AppSettings.LoginSettings.LogoCcClientId;
-                    var logocCcClientSecret = AppSettings.LoginSettings.LogoCcClientSecret;
+                    var logoCcClientSecret = AppSettings.LoginSettings.LogoCcClientSecret;
 
                     var requestBody = "grant_type=client_credentials";
 
@@ -102,7 +102,7 @@ namespace fenmeLia.Process
                             { "ErpUserName", AppSettings.FirmInfo.Username ?? AppSettings.UserInfo.Name },
                             { "ErpType", "Netsis?" },
                             { "AppVersion", FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion },
-                            { HttpRequestHeader.Authorization.ToString(), "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes($"{logoCcClientId}:{logocCcClientSecret}")) },
+                            { HttpRequestHeader.Authorization.ToString(), "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes($"{logoCcClientId}:{logoCcClientSecret}")) },
                             { HttpRequestHeader.Accept.ToString(), "application/json" },
                             { HttpRequestHeader.ContentType.ToString(), "application/x-www-form-urlencoded" }
                         }
@@ -177,7 +177,7 @@ namespace fenmeLia.Process
             {
                 var response = await client.SendAsync(httpRequestMessage).ConfigureAwait(false);
 
-                var result = Convert.ToString(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 // resultModel stays null on connection or parse failure, and callers must check
                 // for that.
@@ -223,8 +223,8 @@ namespace fenmeLia.Process
             Log.Write($"Request: {JsonConvert.DeserializeObject(requestBody)}", LogStatus.Default);
             try
             {
-                var response = client.SendAsync(httpRequestMessage);
-                var result = await (await response).Content
+                var response = await client.SendAsync(httpRequestMessage);
+                var result = await response.Content
                                                    .ReadAsStringAsync();
                 Log.Write($"Response: {result}", LogStatus.Default);
                 resultModel = JsonConvert.DeserializeObject<BankAccountTransactionResponse>(result);
@@ -493,9 +493,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                                .GetNetsisTrustedUpkey();
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -692,13 +691,13 @@ namespace fenmeLia.Process
             // Credit sides ("Credit", "Alacak" or "A") map to 1 or 3 and anything else to 2 or 4,
             // the numbers CekSenetFisiOlustur stores. Without a map row the lookup falls through
             // to the movement query.
-            if (voucherType == 4 || voucherType == 5)
+            if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
             {
                 int voucherTypeDetail = 1;
-                if (voucherType == 4)
+                if (voucherType == (int)TransactionVoucherType.Check)
                     voucherTypeDetail = debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A" ? 1 : 2;
 
-                if (voucherType == 5)
+                if (voucherType == (int)TransactionVoucherType.Bill)
                     voucherTypeDetail = debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A" ? 3 : 4;
                 var voucherNumberMap = VoucherNumberMap.Instance(AppSettings.DbInfo.Connection, Log);
                 var erpUniqueId = voucherNumberMap.GetVoucherNumberMap(uniqueId, voucherType, voucherTypeDetail);
@@ -817,7 +816,7 @@ namespace fenmeLia.Process
                                                            .AddDays(-1);
             // The week runs Monday to Sunday: on a Wednesday DayOfWeek is 3, so AddDays(-2) and
             // AddDays(4); on a Sunday (0), AddDays(-6) and AddDays(0).
-            String firsDayOfTheWeek = date.AddDays(-(((int)date.DayOfWeek + 6) % 7))
+            String firstDayOfTheWeek = date.AddDays(-(((int)date.DayOfWeek + 6) % 7))
                                           .ToShortDateString();
             String lastDayOfTheWeek = date.AddDays(6 - (((int)date.DayOfWeek + 6) % 7))
                                           .ToShortDateString();
@@ -833,9 +832,9 @@ namespace fenmeLia.Process
                     break;
                 case "toWeek":
                     whereClause =
-                        " AND (TARIH >= CONVERT(dateTime, '" + firsDayOfTheWeek + "', 103)) AND (TARIH <= CONVERT(dateTime, '" + lastDayOfTheWeek + "', 103))";
+                        " AND (TARIH >= CONVERT(dateTime, '" + firstDayOfTheWeek + "', 103)) AND (TARIH <= CONVERT(dateTime, '" + lastDayOfTheWeek + "', 103))";
                     whereClauseDebtCredit =
-                        " AND (B.TARIH >= CONVERT(dateTime, '" + firsDayOfTheWeek + "', 103)) AND (B.TARIH <= CONVERT(dateTime, '" + lastDayOfTheWeek + "', 103))";
+                        " AND (B.TARIH >= CONVERT(dateTime, '" + firstDayOfTheWeek + "', 103)) AND (B.TARIH <= CONVERT(dateTime, '" + lastDayOfTheWeek + "', 103))";
                     break;
                 case "toMonth":
                     whereClause =
@@ -908,8 +907,7 @@ namespace fenmeLia.Process
             Log.Write(
                      "Response\n{\n  \"Borc\": \"" + approximateData.Debt + "\",\n  \"Alacak\": \"" +
                      approximateData.CreditBalance + "\",\n  \"Banka\": \"" + approximateData.BankTitle + "\"\n}",
-                     LogStatus.Default)
-                 ;
+                     LogStatus.Default);
 
             return result;
         }
@@ -924,7 +922,7 @@ namespace fenmeLia.Process
             var tipi = 2;
             var formCode = 37;
 
-            if (accountSummaryItem.VoucherType == 1)
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.HavaleEft)
             {
                 // Without a TBLBNKLOGTRA row, GetBankaLogTra returns IslemTipi 0, which gives tipi
                 // 13.
@@ -936,15 +934,15 @@ namespace fenmeLia.Process
                 newOrEditParams.Add(netHesCode);
                 newOrEditParams.Add(accountSummaryItem.ErpFicheNo);
             }
-            else if (accountSummaryItem.VoucherType == 2)
+            else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Transfer)
             {
                 tipi = 15;
                 newOrEditParams.Add(debitOrCredit);
                 newOrEditParams.Add(netHesCode);
                 newOrEditParams.Add(accountSummaryItem.ErpFicheNo);
             }
-            else if (accountSummaryItem.VoucherType == 3 ||
-                     accountSummaryItem.VoucherType == 6)
+            else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Other ||
+                     accountSummaryItem.VoucherType == (int)TransactionVoucherType.CreditCard)
             {
                 formCode = 11;
                 var dekotra = GetDekoTra(accountSummaryItem.ErpFicheNo)
@@ -952,7 +950,7 @@ namespace fenmeLia.Process
                 newOrEditParams.Add(dekotra.SeriNo);
                 newOrEditParams.Add(dekotra.DekontNo.ToString());
             }
-            else if (accountSummaryItem.VoucherType == 4)
+            else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check)
             {
                 // A ';'-separated value names several cheques, so no single record key is passed
                 // to the form.
@@ -962,7 +960,7 @@ namespace fenmeLia.Process
                 }
                 formCode = accountSummaryItem.DebitOrCredit == "A" ? 9 : 10;
             }
-            else if (accountSummaryItem.VoucherType == 5)
+            else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill)
             {
                 if (!accountSummaryItem.ErpCheckBillNo.Contains(";"))
                 {
@@ -970,7 +968,7 @@ namespace fenmeLia.Process
                 }
                 formCode = accountSummaryItem.DebitOrCredit == "A" ? 7 : 8;
             }
-            else if (accountSummaryItem.VoucherType == 8)
+            else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.SafeDeposit)
             {
                 newOrEditParams.Add(debitOrCredit);
                 newOrEditParams.Add(accountSummaryItem.ErpFicheNo);
@@ -1149,9 +1147,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                                .GetNetsisTrustedUpkey();
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -1204,7 +1201,6 @@ namespace fenmeLia.Process
                 var canAdd = true;
                 while (!rs.EOF)
                 {
-                    canAdd = true;
                     cariKod = rs.FieldByName("CARIKODU")
                                 .AsString;
                     rs.SonrakiK();
@@ -1248,10 +1244,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                               .GetNetsisTrustedUpkey();
-
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -1272,9 +1266,9 @@ namespace fenmeLia.Process
                 var queryUpdate = string.Empty;
                 var currencyNumber = 0;
 
-                // Currency 0 stays 0 without a KUR lookup. Any other CurrencyType value is passed
+                // TL stays 0 without a KUR lookup. Any other CurrencyType value is passed
                 // as NETSISSIRA and translated to the local SIRA.
-                if (currency != 0)
+                if (currency != (int)CurrencyType.TL)
                 {
                     currencyNumber = GetNetsisCurrencyNumber(currency);
                 }
@@ -1340,10 +1334,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                               .GetNetsisTrustedUpkey();
-
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -1404,7 +1396,7 @@ namespace fenmeLia.Process
                     var aciklama2field = "";
                     // Voucher type 6 puts the card number followed by the card's description into
                     // Aciklama2, cut to 50 characters.
-                    if (item.VoucherType == 6)
+                    if (item.VoucherType == (int)TransactionVoucherType.CreditCard)
                     {
                         aciklama2field = GetCreditCardAck(item.ErpCreditCardNo);
                         aciklama2field = item.ErpCreditCardNo + " " + aciklama2field;
@@ -1619,10 +1611,8 @@ namespace fenmeLia.Process
                 else
                     aciklama = accountSummaryItem.GeneralExplanation;
 
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                               .GetNetsisTrustedUpkey();
-
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -1736,9 +1726,9 @@ namespace fenmeLia.Process
                         }
                         else
                         {
-                            var currency = GetCurrencyNumberFromNetsisNumber(bnkHesSabitDetail.DovizTipi);
+                            var currencyNumber = GetCurrencyNumberFromNetsisNumber(bnkHesSabitDetail.DovizTipi);
                             var exchangeCurrency = Constant.NetsisCurrencyTypes
-                                .First(c => c.Key == currency).Value;
+                                .First(c => c.Key == currencyNumber).Value;
                             var exchangeRate =
                                 GetExchangeRateFromTCMB(exchangeCurrency, accountSummaryItem.Date);
                             bankalogTra.KarsiDovizTutar = bankalogTra.Tutar / exchangeRate;
@@ -1785,7 +1775,7 @@ namespace fenmeLia.Process
         public static string GetCreditCardAck(string cardno)
         {
             var query = "select ACIKLAMA from TBLKRTMAS where KRTKODU = @cardno";
-            var temp = "";
+            var result = "";
             using (var conn = new SqlConnection(AppSettings.DbInfo.Connection))
             {
                 if (conn.State != ConnectionState.Open) conn.Open();
@@ -1795,12 +1785,12 @@ namespace fenmeLia.Process
                     var r = comm.ExecuteReader();
                     if (r.Read())
                     {
-                        temp = r["ACIKLAMA"].ToString();
+                        result = r["ACIKLAMA"].ToString();
                     }
                 }
             }
 
-            return temp;
+            return result;
         }
 
         internal static string CekSenetFisiOlustur(
@@ -1814,9 +1804,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                               .GetNetsisTrustedUpkey();
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -1920,9 +1909,9 @@ namespace fenmeLia.Process
                     if (voucherTypeDetail == NetOpenX50.TCekSenType.csMCEK ||
                         voucherTypeDetail == NetOpenX50.TCekSenType.csMSEN)
                     {
-                        var checkBillModelFromSI = GetCheckBillFromTable(voucherTypeDetail, erpCheckBillNo);
+                        var checkBill = GetCheckBillFromTable(voucherTypeDetail, erpCheckBillNo);
 
-                        dekCekSen.Banka_Kodu = checkBillModelFromSI.ScVerilenK;
+                        dekCekSen.Banka_Kodu = checkBill.ScVerilenK;
                         dekCekSen.VirmanHesapKodu = netHesCode;
                         dekCekSen.CSDOdeme(voucherTypeDetail);
                     }
@@ -1977,9 +1966,8 @@ namespace fenmeLia.Process
             NetRS rs = null;
             try
             {
-                var upKey = fenmeLia.LogoApp.AppHelper.Instance()
+                netsis.HashCode = fenmeLia.LogoApp.AppHelper.Instance()
                                               .GetNetsisTrustedUpkey();
-                netsis.HashCode = upKey;
 
                 sirket = netsis.yeniSirketWithToken(TVTTipi.vtMSSQL,
                                                     AppSettings.DbInfo.DatabaseName,
@@ -2125,7 +2113,7 @@ namespace fenmeLia.Process
             return result;
         }
 
-        public static List<CheckBillModel> GetCheckBillDekontFromTable(string uniqueuId, int voucherTypeDetail)
+        public static List<CheckBillModel> GetCheckBillDekontFromTable(string uniqueId, int voucherTypeDetail)
         {
             // voucherTypeDetail is compared with both the map's VoucherTypeDetail and CEKSENTIP,
             // so both use the 1 to 4 numbering. It is an int, so the concatenation adds only
@@ -2143,7 +2131,7 @@ namespace fenmeLia.Process
                 if (conn.State != ConnectionState.Open) conn.Open();
                 using (var comm = new SqlCommand(query, conn))
                 {
-                    comm.Parameters.AddWithValue("uniqueId", (object)uniqueuId ?? DBNull.Value);
+                    comm.Parameters.AddWithValue("uniqueId", (object)uniqueId ?? DBNull.Value);
                     var r = comm.ExecuteReader();
                     while (r.Read())
                     {
@@ -2228,14 +2216,14 @@ namespace fenmeLia.Process
 
             // Type 1 lists accounts whose TCMB bank code differs from netHesCode's; type 2 lists
             // other accounts with the same code. Other types get no filter.
-            if (voucherType == 1)
+            if (voucherType == (int)TransactionVoucherType.HavaleEft)
             {
                 netlookup.WhereClause =
                     "(((HESAPTIPI=0 OR HESAPTIPI=14 OR HESAPTIPI=7) AND TCMBBANKAKODU<>'" + EscapeSql(tcmbBankaKodu) +
                     "') AND (BNKHESSABITOTRALL.KILIT <> 'E'))";
             }
 
-            if (voucherType == 2)
+            if (voucherType == (int)TransactionVoucherType.Transfer)
             {
                 netlookup.WhereClause =
                     "(((HESAPTIPI=0 OR HESAPTIPI=14 OR HESAPTIPI=7) AND NETHESKODU<>'" + EscapeSql(netHesCode) +
@@ -2402,7 +2390,7 @@ namespace fenmeLia.Process
             }
 
             // The feature counts as enabled only when the value is exactly "E".
-            return !string.IsNullOrEmpty(result) && result == "E";
+            return result == "E";
         }
 
         internal static bool IsOpenMuhRefApp()
@@ -2426,7 +2414,7 @@ namespace fenmeLia.Process
                 }
             }
 
-            return !string.IsNullOrEmpty(result) && result == "E";
+            return result == "E";
         }
 
         internal static bool IsOpenPlasiyerApp()
@@ -2447,7 +2435,7 @@ namespace fenmeLia.Process
                     }
                 }
             }
-            return !string.IsNullOrEmpty(result) && result == "E";
+            return result == "E";
         }
 
         /// <summary>
@@ -2499,7 +2487,6 @@ namespace fenmeLia.Process
         private static BnkHesSabitDetail GetBnkHesSabitDetailFromBankCode(string erpBankCode)
         {
             Log.Write("Method çağrıldı.", LogStatus.Default);
-            BnkHesSabitDetail model;
             try
             {
                 var query = "SELECT TOP 1 * FROM TBLBNKHESSABIT WHERE NETHESKODU= @erpBankCode";
@@ -2514,15 +2501,13 @@ namespace fenmeLia.Process
                         {
                             // The first row is returned. An empty model with DovizTipi 0 comes
                             // back when there is no row or an error.
-                            model = new BnkHesSabitDetail
+                            return new BnkHesSabitDetail
                             {
                                 IbanNo = r["IBANNO"].ToString(),
                                 BankaHesNo = r["BANKAHESNO"].ToString(),
                                 DovizTipi = Convert.ToInt32(r["DOVIZTIPI"].ToString()),
                                 NetHesKodu = erpBankCode
                             };
-
-                            return model;
                         }
                     }
                 }
@@ -2538,7 +2523,6 @@ namespace fenmeLia.Process
         private static CariSabitDetail GetCariSabitDetailByCariCode(string erpCariCode)
         {
             Log.Write("Method çağrıldı.", LogStatus.Default);
-            CariSabitDetail model;
             try
             {
                 var query =
@@ -2554,13 +2538,11 @@ namespace fenmeLia.Process
                         {
                             // An empty DovizliMi is returned when there is no row, and
                             // HavaleEftVirmanFisiOlustur treats that as not foreign.
-                            model = new CariSabitDetail
+                            return new CariSabitDetail
                                 {
                                     DovizliMi = r["DOVIZLIMI"].ToString(),
                                     DovizTipi = Convert.ToInt32(r["DOVIZ_TIPI"].ToString())
                                 };
-
-                            return model;
                         }
                     }
                 }
@@ -2705,13 +2687,13 @@ namespace fenmeLia.Process
             var description = string.Empty;
             // Only "Credit" and "Alacak" count as the credit side here, giving 1 or 3; any other
             // value gives 2 or 4.
-            if (voucherType == 4 || voucherType == 5)
+            if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
             {
                 int voucherTypeDetail = 1;
-                if (voucherType == 4)
+                if (voucherType == (int)TransactionVoucherType.Check)
                     voucherTypeDetail = (debitOrCredit == "Credit" || debitOrCredit == "Alacak") ? 1 : 2;
 
-                if (voucherType == 5)
+                if (voucherType == (int)TransactionVoucherType.Bill)
                     voucherTypeDetail = (debitOrCredit == "Credit" || debitOrCredit == "Alacak") ? 3 : 4;
 
                 var checkBillModels = GetCheckBillDekontFromTable(uniqueId, voucherTypeDetail);
@@ -2839,8 +2821,7 @@ namespace fenmeLia.Process
 
             if (int.TryParse(lastFisNo, out iFisNo))
             {
-                var newFisNo = iFisNo + 1;
-                return newFisNo.ToString();
+                return (iFisNo + 1).ToString();
             }
 
             return "1";
