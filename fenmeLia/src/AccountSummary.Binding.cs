@@ -85,7 +85,7 @@ namespace fenmeLia
                 {
                     if (voucherType == (int)TransactionVoucherType.Transfer || voucherType == (int)TransactionVoucherType.HavaleEft)
                     {
-                        Models.BankLogTraDetail bankLogTra = ProcessHelper.GetBankaLogTra(erpFicheNo);
+                        BankLogTraDetail bankLogTra = ProcessHelper.GetBankaLogTra(erpFicheNo);
                         // IslemTipi 1 or 2 means the counter account is a bank, and 0 means a
                         // customer. Any other value leaves the matched codes as they are.
                         if (bankLogTra.IslemTipi == 1 || bankLogTra.IslemTipi == 2)
@@ -104,17 +104,17 @@ namespace fenmeLia
                     }
                     if (voucherType == (int)TransactionVoucherType.CreditCard || voucherType == (int)TransactionVoucherType.Other)
                     {
-                        List<DekoTraDetail> getDekoTra = ProcessHelper.GetDekoTra(erpFicheNo);
+                        List<DekoTraDetail> dekoTraDetails = ProcessHelper.GetDekoTra(erpFicheNo);
 
                         // The "B" line gives the bank code and the "M" line the accounting code.
                         // The other fields come from the first line whatever its CM.
-                        erpBankCode = getDekoTra.FirstOrDefault(w => w.CM == "B")?.Kod;
-                        muhasebeKod = getDekoTra.FirstOrDefault(w => w.CM == "M")?.Kod;
-                        projeKod = getDekoTra.FirstOrDefault()?.ProjeKodu;
-                        plasiyerKod = getDekoTra.FirstOrDefault()?.PlasiyerKodu;
-                        muhRefKod = getDekoTra.FirstOrDefault()?.MuhRefKodu;
-                        dekontNo = getDekoTra.FirstOrDefault()?.FisNo.ToString();
-                        if (voucherType == 6) creditCardNo = getDekoTra.FirstOrDefault()?.ACIKLAMA2;
+                        erpBankCode = dekoTraDetails.FirstOrDefault(w => w.CM == "B")?.Kod;
+                        muhasebeKod = dekoTraDetails.FirstOrDefault(w => w.CM == "M")?.Kod;
+                        projeKod = dekoTraDetails.FirstOrDefault()?.ProjeKodu;
+                        plasiyerKod = dekoTraDetails.FirstOrDefault()?.PlasiyerKodu;
+                        muhRefKod = dekoTraDetails.FirstOrDefault()?.MuhRefKodu;
+                        dekontNo = dekoTraDetails.FirstOrDefault()?.FisNo.ToString();
+                        if (voucherType == (int)TransactionVoucherType.CreditCard) creditCardNo = dekoTraDetails.FirstOrDefault()?.ACIKLAMA2;
                     }
                     if (voucherType == (int)TransactionVoucherType.Check || voucherType == (int)TransactionVoucherType.Bill)
                     {
@@ -284,7 +284,7 @@ namespace fenmeLia
             if (chcShowErpRecords.Checked)
                 dataList = dataList.Where(p => string.IsNullOrEmpty(p.ErpFicheNo)).ToList();
 
-            grdAccountSummary.DataSource = dataList.OrderByDescending(x => x.Date).ThenBy(t => t.UniqueId).ToList() ?? new List<NetsisAccountSummaryData>();
+            grdAccountSummary.DataSource = dataList.OrderByDescending(x => x.Date).ThenBy(t => t.UniqueId).ToList();
 
             if (dataList.Count > 0)
                 gridView.ActiveFilterString = gridColumnFilter;
@@ -296,16 +296,16 @@ namespace fenmeLia
         /// stay not registrable. MissingField collects comma-joined names and can start with a
         /// comma, e.g. ",ProjectCode".
         /// </summary>
-        public string GetSummaryStatusText(int voucherType, string erpBankCode, string erpCustomerCode, string erpCheckBillNo, string accountingCode, string creditcardNo, string erpSafeDepositCode, string projeKod, string PlasiyerCode, string muhRefKod, out string MissingField)
+        public string GetSummaryStatusText(int voucherType, string erpBankCode, string erpCustomerCode, string erpCheckBillNo, string accountingCode, string creditCardNo, string erpSafeDepositCode, string projeKod, string plasiyerCode, string muhRefKod, out string missingField)
         {
             bool hasDataComplete = false;
-            MissingField = "";
+            missingField = "";
             switch ((TransactionVoucherType)voucherType)
             {
                 case TransactionVoucherType.Transfer:
                     hasDataComplete = !string.IsNullOrEmpty(erpBankCode);
                     if (string.IsNullOrEmpty(erpBankCode))
-                        MissingField = "ErpBankCode";
+                        missingField = "ErpBankCode";
                     break;
                 case TransactionVoucherType.HavaleEft:
                     // A remittal needs either a customer or a bank code. When both are empty it
@@ -314,27 +314,27 @@ namespace fenmeLia
                     if (!hasDataComplete)
                     {
                         if (string.IsNullOrEmpty(erpCustomerCode))
-                            MissingField = "ErpCustomerCode";
+                            missingField = "ErpCustomerCode";
                         if (string.IsNullOrEmpty(erpBankCode))
-                            MissingField += ",ErpBankCode";
+                            missingField += ",ErpBankCode";
                     }
                     break;
                 case TransactionVoucherType.Bill:
                 case TransactionVoucherType.Check:
                     hasDataComplete = !string.IsNullOrEmpty(erpCheckBillNo);
                     if (string.IsNullOrEmpty(erpCheckBillNo))
-                        MissingField = "ErpCheckBillNo";
+                        missingField = "ErpCheckBillNo";
                     break;
                 case TransactionVoucherType.CreditCard:
                 case TransactionVoucherType.Other:
                     hasDataComplete = !string.IsNullOrEmpty(accountingCode);
                     if (string.IsNullOrEmpty(accountingCode))
-                        MissingField = "AccountingCode";
+                        missingField = "AccountingCode";
                     break;
                 case TransactionVoucherType.SafeDeposit:
                     hasDataComplete = !string.IsNullOrEmpty(erpSafeDepositCode);
                     if (string.IsNullOrEmpty(erpSafeDepositCode))
-                        MissingField = "ErpSafeDepositCode";
+                        missingField = "ErpSafeDepositCode";
                     break;
             }
 
@@ -345,17 +345,17 @@ namespace fenmeLia
                 if (colProjectCode.Visible && string.IsNullOrEmpty(projeKod))
                 {
                     hasDataComplete = false;
-                    MissingField += ",ProjectCode";
+                    missingField += ",ProjectCode";
                 }
-                if (colPlasiyerCode.Visible && string.IsNullOrEmpty(PlasiyerCode))
+                if (colPlasiyerCode.Visible && string.IsNullOrEmpty(plasiyerCode))
                 {
                     hasDataComplete = false;
-                    MissingField += ",PlasiyerCode";
+                    missingField += ",PlasiyerCode";
                 }
                 if (colMuhRefCode.Visible && string.IsNullOrEmpty(muhRefKod))
                 {
                     hasDataComplete = false;
-                    MissingField += ",MuhRefCode";
+                    missingField += ",MuhRefCode";
                 }
             }
 
@@ -368,7 +368,7 @@ namespace fenmeLia
         /// </summary>
         private async Task ChangeSlipTypeToRemittalOrEft(IEnumerable<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers)
         {
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
@@ -384,7 +384,7 @@ namespace fenmeLia
                 // salesperson and reference columns are not checked.
                 if (string.IsNullOrEmpty(erpCustomerCode) && string.IsNullOrEmpty(erpBankCode))
                 {
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.MissingData.GetDescription());
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", DataStatus.MissingData.GetDescription());
                 }
                 else
                 {
@@ -397,17 +397,17 @@ namespace fenmeLia
 
                     account.ErpCustomerCode = erpCustomerCode;
                     account.ErpBankCode = erpBankCode;
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", DataStatus.ReadyToRegister.GetDescription());
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", DataStatus.ReadyToRegister.GetDescription());
                 }
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", account.ErpCustomerCode);
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", account.ErpBankCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", account.ErpCustomerCode);
                 // Card and safe-deposit cells are blanked because a remittal uses neither.
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", account.DekontNo);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", account.DekontNo);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
     }

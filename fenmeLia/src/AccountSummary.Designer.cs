@@ -50,11 +50,11 @@ namespace fenmeLia
             this.colDekontNoRepoItemTextEdit = new DevExpress.XtraEditors.Repository.RepositoryItemTextEdit();
             this.grdAccountSummary = new DevExpress.XtraGrid.GridControl();
 
-            this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.gridContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
 
             this.fisDegistirToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 
-            this.ficInceleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.fisInceleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.changeSlipTypeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.viewDekontPdfMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 
@@ -114,25 +114,25 @@ namespace fenmeLia
             this.getDataButton = new DevExpress.XtraEditors.SimpleButton();
 
             this.saveButton = new DevExpress.XtraEditors.SimpleButton();
-            this.dxValidationProvider1 = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
+            this.requiredDateValidationProvider = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
 
-            this.dxValidationProvider2 = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
+            this.dateOrderValidationProvider = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
 
-            this.dxValidationProvider3 = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
+            this.dateRangeValidationProvider = new DevExpress.XtraEditors.DXErrorProvider.DXValidationProvider(this.components);
 
             this.notificationLabel = new DevExpress.XtraEditors.LabelControl();
 
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.mainPanel = new System.Windows.Forms.Panel();
 
             this.bankBLabelControl = new DevExpress.XtraEditors.LabelControl();
 
             this.bankALabelControl = new DevExpress.XtraEditors.LabelControl();
 
-            this.label3 = new System.Windows.Forms.Label();
+            this.dateLabel = new System.Windows.Forms.Label();
 
-            this.label2 = new System.Windows.Forms.Label();
+            this.accountLabel = new System.Windows.Forms.Label();
 
-            this.label1 = new System.Windows.Forms.Label();
+            this.bankLabel = new System.Windows.Forms.Label();
 
             this.accountSelectorComboBox = new System.Windows.Forms.ComboBox();
 
@@ -186,19 +186,19 @@ namespace fenmeLia
 
             ((System.ComponentModel.ISupportInitialize)(this.grdAccountSummary)).BeginInit();
 
-            this.contextMenuStrip1.SuspendLayout();
+            this.gridContextMenuStrip.SuspendLayout();
 
             ((System.ComponentModel.ISupportInitialize)(this.accountSummaryDataBindingSource)).BeginInit();
 
             ((System.ComponentModel.ISupportInitialize)(this.gridView)).BeginInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.requiredDateValidationProvider)).BeginInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider2)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dateOrderValidationProvider)).BeginInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider3)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dateRangeValidationProvider)).BeginInit();
 
-            this.panel1.SuspendLayout();
+            this.mainPanel.SuspendLayout();
 
             ((System.ComponentModel.ISupportInitialize)(this.comboAsGrouping.Properties)).BeginInit();
 
@@ -212,11 +212,11 @@ namespace fenmeLia
 
             this.dtEnd.EditValue = new System.DateTime(2022, 2, 7, 0, 0, 0, 0);
 
-            this.dxValidationProvider2.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.dateOrderValidationProvider.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
-            this.dxValidationProvider1.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.requiredDateValidationProvider.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
-            this.dxValidationProvider3.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.dateRangeValidationProvider.SetIconAlignment(this.dtEnd, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
             this.dtEnd.Location = new System.Drawing.Point(204, 89);
 
@@ -236,7 +236,7 @@ namespace fenmeLia
 
             // 
 
-            // dxValidationProvider2
+            // dateOrderValidationProvider
 
             // 
 
@@ -248,7 +248,7 @@ namespace fenmeLia
 
             compareAgainstControlValidationRule1.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
 
-            this.dxValidationProvider2.SetValidationRule(this.dtEnd, compareAgainstControlValidationRule1);
+            this.dateOrderValidationProvider.SetValidationRule(this.dtEnd, compareAgainstControlValidationRule1);
 
             // 
 
@@ -258,11 +258,11 @@ namespace fenmeLia
 
             this.dtStart.EditValue = new System.DateTime(2021, 12, 31, 0, 0, 0, 0);
 
-            this.dxValidationProvider2.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.dateOrderValidationProvider.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
-            this.dxValidationProvider1.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.requiredDateValidationProvider.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
-            this.dxValidationProvider3.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
+            this.dateRangeValidationProvider.SetIconAlignment(this.dtStart, System.Windows.Forms.ErrorIconAlignment.MiddleRight);
 
             this.dtStart.Location = new System.Drawing.Point(52, 89);
 
@@ -282,7 +282,7 @@ namespace fenmeLia
 
             // 
 
-            // dxValidationProvider2
+            // dateOrderValidationProvider
 
             // 
 
@@ -294,7 +294,7 @@ namespace fenmeLia
 
             compareAgainstControlValidationRule2.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
 
-            this.dxValidationProvider2.SetValidationRule(this.dtStart, compareAgainstControlValidationRule2);
+            this.dateOrderValidationProvider.SetValidationRule(this.dtStart, compareAgainstControlValidationRule2);
 
             // 
 
@@ -495,7 +495,7 @@ namespace fenmeLia
             System.Windows.Forms.AnchorStyles.Left) |
             System.Windows.Forms.AnchorStyles.Right)));
 
-            this.grdAccountSummary.ContextMenuStrip = this.contextMenuStrip1;
+            this.grdAccountSummary.ContextMenuStrip = this.gridContextMenuStrip;
 
             this.grdAccountSummary.DataSource = this.accountSummaryDataBindingSource;
 
@@ -515,27 +515,27 @@ namespace fenmeLia
 
             // 
 
-            // contextMenuStrip1
+            // gridContextMenuStrip
 
             // 
 
-            this.contextMenuStrip1.ImageScalingSize = new System.Drawing.Size(24, 24);
+            this.gridContextMenuStrip.ImageScalingSize = new System.Drawing.Size(24, 24);
 
-            this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.gridContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 
             this.fisDegistirToolStripMenuItem,
 
-            this.ficInceleToolStripMenuItem,
+            this.fisInceleToolStripMenuItem,
 
                         this.changeSlipTypeMenuItem,
 
             this.viewDekontPdfMenuItem});
 
-            this.contextMenuStrip1.Name = "contextMenuStrip1";
+            this.gridContextMenuStrip.Name = "gridContextMenuStrip";
 
-            this.contextMenuStrip1.Size = new System.Drawing.Size(159, 70);
+            this.gridContextMenuStrip.Size = new System.Drawing.Size(159, 70);
 
-            this.contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
+            this.gridContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.gridContextMenuStrip_Opening);
 
             // 
 
@@ -553,17 +553,17 @@ namespace fenmeLia
 
             // 
 
-            // ficInceleToolStripMenuItem
+            // fisInceleToolStripMenuItem
 
             // 
 
-            this.ficInceleToolStripMenuItem.Name = "ficInceleToolStripMenuItem";
+            this.fisInceleToolStripMenuItem.Name = "fisInceleToolStripMenuItem";
 
-            this.ficInceleToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
+            this.fisInceleToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
 
-            this.ficInceleToolStripMenuItem.Text = "Fiş İncele";
+            this.fisInceleToolStripMenuItem.Text = "Fiş İncele";
 
-            this.ficInceleToolStripMenuItem.Click += new System.EventHandler(this.ficInceleToolStripMenuItem_Click);
+            this.fisInceleToolStripMenuItem.Click += new System.EventHandler(this.fisInceleToolStripMenuItem_Click);
             // 
             // changeSlipTypeMenuItem
             // 
@@ -626,7 +626,7 @@ namespace fenmeLia
             this.creditCardSlipMenuItem.Name = "creditCardSlipMenuItem";
             this.creditCardSlipMenuItem.Size = new System.Drawing.Size(199, 22);
             this.creditCardSlipMenuItem.Text = "Kredi Kartı Fişi";
-            this.creditCardSlipMenuItem.Click += new System.EventHandler(this.creditCardSlipSlipMenuItem_Click);
+            this.creditCardSlipMenuItem.Click += new System.EventHandler(this.creditCardSlipMenuItem_Click);
             // 
             // safeDepositSlipMenuItem
             // 
@@ -1041,57 +1041,57 @@ namespace fenmeLia
 
             // 
 
-            // panel1
+            // mainPanel
 
             // 
 
-            this.panel1.BackColor = System.Drawing.Color.White;
+            this.mainPanel.BackColor = System.Drawing.Color.White;
 
-            this.panel1.Controls.Add(this.chcShowBalanceColumn);
+            this.mainPanel.Controls.Add(this.chcShowBalanceColumn);
 
-            this.panel1.Controls.Add(this.chcShowErpRecords);
+            this.mainPanel.Controls.Add(this.chcShowErpRecords);
 
-            this.panel1.Controls.Add(this.bankBLabelControl);
+            this.mainPanel.Controls.Add(this.bankBLabelControl);
 
-            this.panel1.Controls.Add(this.bankALabelControl);
+            this.mainPanel.Controls.Add(this.bankALabelControl);
 
-            this.panel1.Controls.Add(this.label3);
+            this.mainPanel.Controls.Add(this.dateLabel);
 
-            this.panel1.Controls.Add(this.label2);
+            this.mainPanel.Controls.Add(this.accountLabel);
 
-            this.panel1.Controls.Add(this.label1);
+            this.mainPanel.Controls.Add(this.bankLabel);
 
-            this.panel1.Controls.Add(this.accountSelectorComboBox);
+            this.mainPanel.Controls.Add(this.accountSelectorComboBox);
 
-            this.panel1.Controls.Add(this.bankSelectorComboBox);
+            this.mainPanel.Controls.Add(this.bankSelectorComboBox);
 
-            this.panel1.Controls.Add(this.changeSlipTypeButton);
+            this.mainPanel.Controls.Add(this.changeSlipTypeButton);
 
-            this.panel1.Controls.Add(this.saveAsPdfButton);
+            this.mainPanel.Controls.Add(this.saveAsPdfButton);
 
-            this.panel1.Controls.Add(this.saveAsExcelButton);
+            this.mainPanel.Controls.Add(this.saveAsExcelButton);
 
-            this.panel1.Controls.Add(this.comboAsGrouping);
+            this.mainPanel.Controls.Add(this.comboAsGrouping);
 
-            this.panel1.Controls.Add(this.comboLabelControl);
+            this.mainPanel.Controls.Add(this.comboLabelControl);
 
-            this.panel1.Controls.Add(this.comboInfolabelControl);
+            this.mainPanel.Controls.Add(this.comboInfolabelControl);
 
-            this.panel1.Controls.Add(this.saveButton);
+            this.mainPanel.Controls.Add(this.saveButton);
 
-            this.panel1.Controls.Add(this.notificationLabel);
+            this.mainPanel.Controls.Add(this.notificationLabel);
 
-            this.panel1.Controls.Add(this.grdAccountSummary);
+            this.mainPanel.Controls.Add(this.grdAccountSummary);
 
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.mainPanel.Dock = System.Windows.Forms.DockStyle.Fill;
 
-            this.panel1.Location = new System.Drawing.Point(5, 26);
+            this.mainPanel.Location = new System.Drawing.Point(5, 26);
 
-            this.panel1.Name = "panel1";
+            this.mainPanel.Name = "mainPanel";
 
-            this.panel1.Size = new System.Drawing.Size(1540, 520);
+            this.mainPanel.Size = new System.Drawing.Size(1540, 520);
 
-            this.panel1.TabIndex = 8;
+            this.mainPanel.TabIndex = 8;
 
             // 
 
@@ -1139,63 +1139,63 @@ namespace fenmeLia
 
             // 
 
-            // label3
+            // dateLabel
 
             // 
 
-            this.label3.AutoSize = true;
+            this.dateLabel.AutoSize = true;
 
-            this.label3.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
+            this.dateLabel.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
 
-            this.label3.Location = new System.Drawing.Point(0, 65);
+            this.dateLabel.Location = new System.Drawing.Point(0, 65);
 
-            this.label3.Name = "label3";
+            this.dateLabel.Name = "dateLabel";
 
-            this.label3.Size = new System.Drawing.Size(39, 13);
+            this.dateLabel.Size = new System.Drawing.Size(39, 13);
 
-            this.label3.TabIndex = 18;
+            this.dateLabel.TabIndex = 18;
 
-            this.label3.Text = "Tarih:";
-
-            // 
-
-            // label2
+            this.dateLabel.Text = "Tarih:";
 
             // 
 
-            this.label2.AutoSize = true;
-
-            this.label2.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
-
-            this.label2.Location = new System.Drawing.Point(0, 37);
-
-            this.label2.Name = "label2";
-
-            this.label2.Size = new System.Drawing.Size(45, 13);
-
-            this.label2.TabIndex = 17;
-
-            this.label2.Text = "Hesap:";
+            // accountLabel
 
             // 
 
-            // label1
+            this.accountLabel.AutoSize = true;
+
+            this.accountLabel.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
+
+            this.accountLabel.Location = new System.Drawing.Point(0, 37);
+
+            this.accountLabel.Name = "accountLabel";
+
+            this.accountLabel.Size = new System.Drawing.Size(45, 13);
+
+            this.accountLabel.TabIndex = 17;
+
+            this.accountLabel.Text = "Hesap:";
 
             // 
 
-            this.label1.AutoSize = true;
+            // bankLabel
 
-            this.label1.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
+            // 
 
-            this.label1.Location = new System.Drawing.Point(0, 9);
+            this.bankLabel.AutoSize = true;
 
-            this.label1.Name = "label1";
+            this.bankLabel.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Bold);
 
-            this.label1.Size = new System.Drawing.Size(45, 13);
+            this.bankLabel.Location = new System.Drawing.Point(0, 9);
 
-            this.label1.TabIndex = 16;
+            this.bankLabel.Name = "bankLabel";
 
-            this.label1.Text = "Banka:";
+            this.bankLabel.Size = new System.Drawing.Size(45, 13);
+
+            this.bankLabel.TabIndex = 16;
+
+            this.bankLabel.Text = "Banka:";
 
             // 
 
@@ -1389,7 +1389,7 @@ namespace fenmeLia
             this.Controls.Add(this.getDataButton);
             this.Controls.Add(this.dtStart);
             this.Controls.Add(this.dtEnd);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.mainPanel);
             this.KeyPreview = true;
             this.Name = "AccountSummary";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -1397,7 +1397,7 @@ namespace fenmeLia
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.AccountSummary_FormClosed);
             this.Load += new System.EventHandler(this.AccountSummary_Load);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.AccountSummary_KeyUp);
-            this.Controls.SetChildIndex(this.panel1, 0);
+            this.Controls.SetChildIndex(this.mainPanel, 0);
             this.Controls.SetChildIndex(this.dtEnd, 0);
             this.Controls.SetChildIndex(this.dtStart, 0);
             this.Controls.SetChildIndex(this.getDataButton, 0);
@@ -1430,21 +1430,21 @@ namespace fenmeLia
 
             ((System.ComponentModel.ISupportInitialize)(this.grdAccountSummary)).EndInit();
 
-            this.contextMenuStrip1.ResumeLayout(false);
+            this.gridContextMenuStrip.ResumeLayout(false);
 
             ((System.ComponentModel.ISupportInitialize)(this.accountSummaryDataBindingSource)).EndInit();
 
             ((System.ComponentModel.ISupportInitialize)(this.gridView)).EndInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.requiredDateValidationProvider)).EndInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider2)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dateOrderValidationProvider)).EndInit();
 
-            ((System.ComponentModel.ISupportInitialize)(this.dxValidationProvider3)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dateRangeValidationProvider)).EndInit();
 
-            this.panel1.ResumeLayout(false);
+            this.mainPanel.ResumeLayout(false);
 
-            this.panel1.PerformLayout();
+            this.mainPanel.PerformLayout();
 
             ((System.ComponentModel.ISupportInitialize)(this.comboAsGrouping.Properties)).EndInit();
 

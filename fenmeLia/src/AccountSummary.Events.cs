@@ -174,7 +174,7 @@ namespace fenmeLia
                 // column's FieldName exactly, with no spaces around the commas, to get the red
                 // border.
                 var missingFieldList = missingField.Split(',');
-                if (missingFieldList.Contains(e.Column.FieldName.ToString()))
+                if (missingFieldList.Contains(e.Column.FieldName))
                 {
                     using (var pen = new Pen(Brushes.Red))
                     e.Cache.DrawRectangle(pen, e.Bounds);
@@ -444,7 +444,7 @@ namespace fenmeLia
             }
         }
 
-        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
+        private void gridContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
             // Changing the slip type needs at least one selected row. Inspecting or changing a
             // fiche needs a focused row with a fiche number that is not a SafeDeposit.
@@ -452,7 +452,7 @@ namespace fenmeLia
             var enableMenu = !string.IsNullOrEmpty(gridView.GetFocusedRowCellValue("ErpFicheNo")?.ToString())
                              && Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType")) !=
                              (int)TransactionVoucherType.SafeDeposit;
-            ficInceleToolStripMenuItem.Enabled = enableMenu;
+            fisInceleToolStripMenuItem.Enabled = enableMenu;
             fisDegistirToolStripMenuItem.Enabled = enableMenu;
             // The receipt PDF item is shown only for these two bank ids.
             viewDekontPdfMenuItem.Visible = _accountInfo.BankId == "5e7e1c398ef7ecee7c84ca85" || _accountInfo.BankId == "60ec4a633971fe92405ac5bd";
@@ -463,7 +463,7 @@ namespace fenmeLia
             var slipType = Convert.ToInt32(gridView.GetFocusedRowCellValue("VoucherType"));
 
             // Ledger account codes apply only to Other and CreditCard rows.
-            if (slipType != Convert.ToInt32(TransactionVoucherType.Other) && slipType != Convert.ToInt32(TransactionVoucherType.CreditCard)) return;
+            if (slipType != (int)TransactionVoucherType.Other && slipType != (int)TransactionVoucherType.CreditCard) return;
             if (e.Button.Kind == ButtonPredefines.Delete)
                 gridView.SetFocusedRowCellValue("AccountingCode", string.Empty);
             else
@@ -492,9 +492,9 @@ namespace fenmeLia
                 // rows.
                 if (slipType == (int)TransactionVoucherType.CreditCard)
                 {
-                    var slipNo = ProcessHelper.GetCreditCardNoFromLookUp();
+                    var creditCardNo = ProcessHelper.GetCreditCardNoFromLookUp();
 
-                    if (!string.IsNullOrEmpty(slipNo)) gridView.SetFocusedRowCellValue("ErpCreditCardNo", slipNo);
+                    if (!string.IsNullOrEmpty(creditCardNo)) gridView.SetFocusedRowCellValue("ErpCreditCardNo", creditCardNo);
                     
                 }
             }

@@ -54,7 +54,7 @@ namespace fenmeLia
 
             // This also covers a response without Data. The loading screen shown above must be
             // hidden before the message.
-            if (_bankAccountTransactionResponse == null || _bankAccountTransactionResponse?.Data == null)
+            if (_bankAccountTransactionResponse?.Data == null)
             {
                 _accountInfo = accountHolder;
                 ProcessHelper.LoadingScreen.HideScreen();
@@ -108,7 +108,7 @@ namespace fenmeLia
                 // plus type 6 rows whose DebitOrCredit is "B", grouped by voucher type and
                 // calendar day. For example, three type 3 rows on one day and one on the next give
                 // two vouchers.
-                var accountSummaryItemsBanka = accountSummaryItems.Where(w=> w.VoucherType == 3 || (w.VoucherType == 6 && w.DebitOrCredit == "B")).GroupBy(g => new { g.VoucherType, g.Date.Date }).Select(s => new { s.Key.VoucherType, Datas = s.ToList() }).ToList();
+                var accountSummaryItemsBanka = accountSummaryItems.Where(w=> w.VoucherType == (int)TransactionVoucherType.Other || (w.VoucherType == (int)TransactionVoucherType.CreditCard && w.DebitOrCredit == "B")).GroupBy(g => new { g.VoucherType, g.Date.Date }).Select(s => new { s.Key.VoucherType, Datas = s.ToList() }).ToList();
                 var resultMessage = string.Empty;
                 foreach (var accountSummaryItemBanka in accountSummaryItemsBanka)
                 {
@@ -167,7 +167,7 @@ namespace fenmeLia
                 // Grouped rows are removed here whether they succeeded or failed, so FisOlustur
                 // handles only the rest one by one. Type 6 rows with any DebitOrCredit other than
                 // "B" are still posted individually there.
-                accountSummaryItems.RemoveAll(w => w.VoucherType == 3 || (w.VoucherType == 6 && w.DebitOrCredit == "B"));
+                accountSummaryItems.RemoveAll(w => w.VoucherType == (int)TransactionVoucherType.Other || (w.VoucherType == (int)TransactionVoucherType.CreditCard && w.DebitOrCredit == "B"));
                 count += FisOlustur(accountSummaryItems);
             }
             else
@@ -195,7 +195,7 @@ namespace fenmeLia
                 var result = BeforeSave(accountSummaryItem);
                 if (string.IsNullOrEmpty(result))
                 {
-                    if (accountSummaryItem.VoucherType == 1 || accountSummaryItem.VoucherType == 2)
+                    if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.HavaleEft || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Transfer)
                     {
                         // Manually entered customer or bank codes are written to the ERP cards
                         // before the transfer voucher is created.
@@ -206,11 +206,11 @@ namespace fenmeLia
 
                         resultMessage = ProcessHelper.HavaleEftVirmanFisiOlustur(accountSummaryItem, _netHesCode);
                     }
-                    else if (accountSummaryItem.VoucherType == 3 || accountSummaryItem.VoucherType == 6)
+                    else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Other || accountSummaryItem.VoucherType == (int)TransactionVoucherType.CreditCard)
                         resultMessage = ProcessHelper.BankaBorcAlacakFisiOlustur(new List<NetsisAccountSummaryData>() { accountSummaryItem }, _netHesCode, _accountInfo.BankName);
-                    else if (accountSummaryItem.VoucherType == 4 || accountSummaryItem.VoucherType == 5)
+                    else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill)
                         resultMessage = ProcessHelper.CekSenetFisiOlustur(accountSummaryItem, _netHesCode);
-                    else if (accountSummaryItem.VoucherType == 8)
+                    else if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.SafeDeposit)
                         resultMessage = ProcessHelper.KasaFisiOlustur(accountSummaryItem);
 
                     if (string.IsNullOrEmpty(resultMessage))
@@ -244,7 +244,7 @@ namespace fenmeLia
 
             // After posting, the code columns of check/bill rows are refilled from the stored
             // check/bill records.
-            if (accountSummaryItem.VoucherType == 4 || accountSummaryItem.VoucherType == 5)
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill)
             {
                 SetCheckBillColumns(accountSummaryItem.UniqueId, accountSummaryItem.SelectedIndex, accountSummaryItem.DebitOrCredit, accountSummaryItem.VoucherType);
             }
@@ -277,7 +277,7 @@ namespace fenmeLia
             // The project, accounting reference and plasiyer requirements follow column
             // visibility. They are skipped for check/bill rows (types 4 and 5), whose codes are
             // filled from check/bill records after posting.
-            if (accountSummaryItem.VoucherType != 4 && accountSummaryItem.VoucherType != 5)
+            if (accountSummaryItem.VoucherType != (int)TransactionVoucherType.Check && accountSummaryItem.VoucherType != (int)TransactionVoucherType.Bill)
             {
                 if (colProjectCode.Visible && string.IsNullOrEmpty(accountSummaryItem.ProjectCode))
                 {
@@ -295,42 +295,42 @@ namespace fenmeLia
                 }
             }
 
-            if (accountSummaryItem.VoucherType == 1 && string.IsNullOrEmpty(accountSummaryItem.ErpCustomerCode) && string.IsNullOrEmpty(accountSummaryItem.ErpBankCode))
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.HavaleEft && string.IsNullOrEmpty(accountSummaryItem.ErpCustomerCode) && string.IsNullOrEmpty(accountSummaryItem.ErpBankCode))
             {
                 return "ERP Cari Hesap bilgisi veya ERP Banka Kodu bilgisi zorunludur.";
             }
 
-            if (accountSummaryItem.VoucherType == 2 && string.IsNullOrEmpty(accountSummaryItem.ErpBankCode))
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Transfer && string.IsNullOrEmpty(accountSummaryItem.ErpBankCode))
             {
                 return "ERP Banka Kodu bilgisi zorunludur.";
             }
 
-            if (accountSummaryItem.VoucherType == 3 && string.IsNullOrEmpty(accountSummaryItem.AccountingCode))
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.Other && string.IsNullOrEmpty(accountSummaryItem.AccountingCode))
             {
                 return "ERP Muhasebe Kodu bilgisi zorunludur.";
             }
 
-            if ((accountSummaryItem.VoucherType == 3 || accountSummaryItem.VoucherType == 4 || accountSummaryItem.VoucherType == 5 || accountSummaryItem.VoucherType == 6) && string.IsNullOrEmpty(accountSummaryItem.DekontSeriNo))
+            if ((accountSummaryItem.VoucherType == (int)TransactionVoucherType.Other || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill || accountSummaryItem.VoucherType == (int)TransactionVoucherType.CreditCard) && string.IsNullOrEmpty(accountSummaryItem.DekontSeriNo))
             {
                 return "Dekont Seri No bilgisi zorunludur. Lütfen Online Hesap Özeti Uygulaması -> Ayarlar -> Fiş Ayarları ekranından doldurunuz.";
             }
 
-            if ((accountSummaryItem.VoucherType == 4 || accountSummaryItem.VoucherType == 5) && string.IsNullOrEmpty(accountSummaryItem.ErpCheckBillNo))
+            if ((accountSummaryItem.VoucherType == (int)TransactionVoucherType.Check || accountSummaryItem.VoucherType == (int)TransactionVoucherType.Bill) && string.IsNullOrEmpty(accountSummaryItem.ErpCheckBillNo))
             {
                 return "ERP Çek/Senet No bilgisi zorunludur.";
             }
 
             // Type 6 rows also require these codes when the slip settings for type 6 define them.
             // If no settings exist for the type, slipSettings is null and these checks pass.
-            if (accountSummaryItem.VoucherType == 6)
+            if (accountSummaryItem.VoucherType == (int)TransactionVoucherType.CreditCard)
             {
-                if (!string.IsNullOrEmpty(slipSettings?.AccountingReferenceCode) && string.IsNullOrEmpty(accountSummaryItem?.MuhRefCode))
+                if (!string.IsNullOrEmpty(slipSettings?.AccountingReferenceCode) && string.IsNullOrEmpty(accountSummaryItem.MuhRefCode))
                     return "Muhasebe uygulaması açık olduğundan, her kayıt için muhasebe referans kodu seçimi zorunludur!";
 
-                if (!string.IsNullOrEmpty(slipSettings?.PlasiyerCode) && string.IsNullOrEmpty(accountSummaryItem?.PlasiyerCode))
+                if (!string.IsNullOrEmpty(slipSettings?.PlasiyerCode) && string.IsNullOrEmpty(accountSummaryItem.PlasiyerCode))
                     return "Plasiyer uygulaması açık olduğundan, her kayıt için plasiyer kodu seçimi zorunludur!.";
 
-                if (!string.IsNullOrEmpty(slipSettings?.ProjectCode) && string.IsNullOrEmpty(accountSummaryItem?.ProjectCode))
+                if (!string.IsNullOrEmpty(slipSettings?.ProjectCode) && string.IsNullOrEmpty(accountSummaryItem.ProjectCode))
                     return "Proje uygulaması açık olduğundan, her kayıt için proje kodu seçimi zorunludur!";
             }
 
@@ -342,21 +342,19 @@ namespace fenmeLia
         /// debit 2, bill credit 3, bill debit 4. Credit means "Credit", "Alacak" or "A"; any other
         /// value counts as debit.
         /// </summary>
-        private void SetCheckBillColumns(string uniqueuId, int selectedIndex, string debitOrCredit, int voucherType)
+        private void SetCheckBillColumns(string uniqueId, int selectedIndex, string debitOrCredit, int voucherType)
         {
             var ceksenetIslem = 1;
-            if (voucherType == 4)
+            if (voucherType == (int)TransactionVoucherType.Check)
             {
-                var debitOrCreditCek = (debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A") ? 1 : 2;
-                ceksenetIslem = debitOrCreditCek;
+                ceksenetIslem = (debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A") ? 1 : 2;
             }
-            if (voucherType == 5)
+            if (voucherType == (int)TransactionVoucherType.Bill)
             {
-                var debitOrCreditSenet = (debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A") ? 3 : 4;
-                ceksenetIslem = debitOrCreditSenet;
+                ceksenetIslem = (debitOrCredit == "Credit" || debitOrCredit == "Alacak" || debitOrCredit == "A") ? 3 : 4;
             }
 
-            var checkBill = fenmeLia.Process.ProcessHelper.GetCheckBillDekontFromTable(uniqueuId, ceksenetIslem);
+            var checkBill = ProcessHelper.GetCheckBillDekontFromTable(uniqueId, ceksenetIslem);
 
             // For credit operations (1 and 3) this column takes transfer account codes, otherwise
             // bank codes. Distinct values are joined with ";", so records with "B1" and "B2" give
@@ -377,7 +375,7 @@ namespace fenmeLia
                 string.Join(";", checkBill.Select(s => s.MuhRefCode).Distinct().ToList()));
         }
 
-        private void ficInceleToolStripMenuItem_Click(object sender, EventArgs e)
+        private void fisInceleToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var accountSummaryItem = (NetsisAccountSummaryData)gridView.GetRow(gridView.FocusedRowHandle);
             // Rows without an ERP fiche number are ignored. This is the same call as fisDegistir
@@ -467,7 +465,7 @@ namespace fenmeLia
                 // "Dekont-12-3-A.pdf". Viewing the same row again overwrites that file.
                 var path = filePathDekont + "/Dekont-" + accountSummaryItem.UniqueId.Replace(".", "-").Replace(" ", "-") + ".pdf";
 
-                var bytePdf = new PdfDocument();
+                var mergedPdf = new PdfDocument();
 
                 // Each byte array is a separate PDF, opened in Import mode so its pages can be
                 // copied. All pages are merged in order into one file.
@@ -479,11 +477,11 @@ namespace fenmeLia
 
                         foreach (PdfPage page in input.Pages)
                         {
-                            bytePdf.AddPage(page);
+                            mergedPdf.AddPage(page);
                         }
                     }
                 }
-                bytePdf.Save(path);
+                mergedPdf.Save(path);
 
                 ProcessStartInfo processStartInfo = new ProcessStartInfo();
 
@@ -511,7 +509,7 @@ namespace fenmeLia
             await ChangeSlipType(TransactionVoucherType.Transfer);
         }
 
-        private async void creditCardSlipSlipMenuItem_Click(object sender, EventArgs e)
+        private async void creditCardSlipMenuItem_Click(object sender, EventArgs e)
         {
             await ChangeSlipType(TransactionVoucherType.CreditCard);
         }

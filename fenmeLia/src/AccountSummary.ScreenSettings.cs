@@ -7,7 +7,7 @@ namespace fenmeLia
 {
     public partial class AccountSummary : NAF.Plugin.UI.LogoBaseForm
     {
-        public void GetErpSafeDepositCodeRepoItemButtonEdit_ButtonClick(Object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
+        public void GetErpSafeDepositCodeRepoItemButtonEdit_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
         {
             var selectedRow = (Models.NetsisAccountSummaryData)gridView.GetRow(gridView.FocusedRowHandle);
             if (e.Button.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.Delete)
@@ -18,7 +18,7 @@ namespace fenmeLia
 
             // Only voucher type 8 rows open the cash-box lookup; for any other type a non-Delete
             // button does nothing.
-            if (selectedRow.VoucherType == 8) 
+            if (selectedRow.VoucherType == (int)TransactionVoucherType.SafeDeposit)
             {
                 // The flag is true when the row currency is TL, TRY or YTL, which are all treated
                 // as local currency.
@@ -40,9 +40,9 @@ namespace fenmeLia
 
             // Slip numbers can only be edited on voucher types 1, 2, 3 and 6; other types block
             // the DekontNo editor.
-            if (gridView.FocusedColumn.FieldName == "DekontNo" && voucherType != 1 &&
-                voucherType != 2 && voucherType != 3
-                && voucherType != 6)
+            if (gridView.FocusedColumn.FieldName == "DekontNo" && voucherType != (int)TransactionVoucherType.HavaleEft &&
+                voucherType != (int)TransactionVoucherType.Transfer && voucherType != (int)TransactionVoucherType.Other
+                && voucherType != (int)TransactionVoucherType.CreditCard)
                 e.Cancel = true;
         }
 

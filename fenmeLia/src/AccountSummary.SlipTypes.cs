@@ -32,7 +32,7 @@ namespace fenmeLia
         private async Task ChangeSlipTypeToVirement(IEnumerable<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers)
         {
             TransactionVoucherType voucherType = TransactionVoucherType.Transfer;
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
@@ -53,22 +53,22 @@ namespace fenmeLia
                 // stored and the row becomes ReadyToRegister.
                 if (string.IsNullOrEmpty(erpBankCode))
                 {
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", EnumHelper.GetDescription(DataStatus.MissingData));
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", EnumHelper.GetDescription(DataStatus.MissingData));
                 }
                 else
                 {
                     account.ErpBankCode = erpBankCode;
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
                 }
 
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", account.ErpCustomerCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", account.DekontNo);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", account.ErpBankCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", account.ErpCustomerCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", account.DekontNo);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
         /// <summary>
@@ -78,7 +78,7 @@ namespace fenmeLia
         private void ChangeSlipTypeToBank(IEnumerable<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers)
         {
             TransactionVoucherType voucherType = TransactionVoucherType.Other;
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
@@ -87,15 +87,15 @@ namespace fenmeLia
                 account.ErpCustomerCode = string.Empty;
                 account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
 
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", account.ErpCustomerCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", account.DekontNo);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", account.ErpCustomerCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", account.ErpBankCode);
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", account.DekontNo);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
         /// <summary>
@@ -104,7 +104,7 @@ namespace fenmeLia
         /// </summary>
         private void ChangeSlipTypeToCheckBill(List<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers, TransactionVoucherType voucherType)
         {
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
@@ -136,17 +136,17 @@ namespace fenmeLia
                     erpCheckBillNos = string.Join(";", checkBillModels.Select(s => s.CheckBillNo).ToList());
                 }
 
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCheckBillNo", erpCheckBillNos);
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCheckBillNo", erpCheckBillNos);
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
                 // Unlike the other voucher types, DekontNo is cleared here instead of falling back
                 // to BankDekontNo.
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", string.Empty);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", string.Empty);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
         /// <summary>
@@ -155,14 +155,14 @@ namespace fenmeLia
         /// </summary>
         private void ChangeSlipTypeToCreditCard(List<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers, TransactionVoucherType voucherType)
         {
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 if (account.DebitOrCredit == "A")
                 {
-                    // count must still advance on a skipped row, or every later account would be
+                    // index must still advance on a skipped row, or every later account would be
                     // written to the wrong grid row.
-                    count++;
+                    index++;
                     continue;
                 }
 
@@ -170,14 +170,14 @@ namespace fenmeLia
                 account.VoucherType = (int)voucherType;
                 account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
 
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", account.DekontNo);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", account.DekontNo);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
         /// <summary>
@@ -186,7 +186,7 @@ namespace fenmeLia
         /// </summary>
         private async Task ChangeSlipTypeToSafeDeposit(List<NetsisAccountSummaryData> accountSummaries, List<int> indexNumbers, TransactionVoucherType voucherType)
         {
-            int count = 0;
+            int index = 0;
             foreach (var account in accountSummaries)
             {
                 account.HasVoucherTypeChanged = true;
@@ -206,21 +206,21 @@ namespace fenmeLia
 
                 if (string.IsNullOrEmpty(account.ErpSafeDepositCode))
                 {
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", EnumHelper.GetDescription(DataStatus.MissingData));
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", EnumHelper.GetDescription(DataStatus.MissingData));
                 }
                 else
                 {
-                    gridView.SetRowCellValue(indexNumbers[count], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
+                    gridView.SetRowCellValue(indexNumbers[index], "Status", EnumHelper.GetDescription(DataStatus.ReadyToRegister));
                 }
 
-                gridView.SetRowCellValue(indexNumbers[count], "VoucherType", account.VoucherType);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpBankCode", account.ErpBankCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpSafeDepositCode", account.ErpSafeDepositCode);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCustomerCode", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "ErpCreditCardNo", string.Empty);
-                gridView.SetRowCellValue(indexNumbers[count], "DekontNo", string.Empty);
-                gridView.RefreshRow(indexNumbers[count]);
-                count++;
+                gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", account.ErpBankCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", account.ErpSafeDepositCode);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "ErpCreditCardNo", string.Empty);
+                gridView.SetRowCellValue(indexNumbers[index], "DekontNo", string.Empty);
+                gridView.RefreshRow(indexNumbers[index]);
+                index++;
             }
         }
         /// <summary>
@@ -278,11 +278,11 @@ namespace fenmeLia
                 }
 
                 // Second pass over the same parallel lists. Rows whose voucher type was not
-                // changed are skipped, but count still advances to keep the indexes aligned.
-                int count = 0;
+                // changed are skipped, but index still advances to keep the indexes aligned.
+                int index = 0;
                 foreach (var account in accountSummaryData)
                 {
-                    if (!account.HasVoucherTypeChanged) { count++; continue; }
+                    if (!account.HasVoucherTypeChanged) { index++; continue; }
 
                     string plasiyerCode = string.Empty;
                     string projectCode = string.Empty;
@@ -320,24 +320,24 @@ namespace fenmeLia
                     // Writing one of these code columns raises CellValueChanged, which recomputes
                     // Status and MissingField for the row. The status set by the ChangeSlipTypeTo
                     // methods can therefore be overridden here.
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "PlasiyerCode", plasiyerCode);
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "MuhRefCode", muhRefCode);
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "ProjectCode", projectCode);
-                    ((NetsisAccountSummaryData)gridView.GetRow(accountSumIndexNumbers[count])).DekontSeriNo = dekontSeriNo;
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "AccountingCode", accountingCode);
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "ErpCreditCardNo", creditCardNo);
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "PlasiyerCode", plasiyerCode);
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "MuhRefCode", muhRefCode);
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "ProjectCode", projectCode);
+                    ((NetsisAccountSummaryData)gridView.GetRow(accountSumIndexNumbers[index])).DekontSeriNo = dekontSeriNo;
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "AccountingCode", accountingCode);
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "ErpCreditCardNo", creditCardNo);
                     // This overwrites the safe deposit code that ChangeSlipTypeToSafeDeposit
                     // wrote, using the same setting value or empty.
-                    gridView.SetRowCellValue(accountSumIndexNumbers[count], "ErpSafeDepositCode", erpSafeDepositCode);
+                    gridView.SetRowCellValue(accountSumIndexNumbers[index], "ErpSafeDepositCode", erpSafeDepositCode);
 
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["PlasiyerCode"]);
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["MuhRefCode"]);
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["ProjectCode"]);
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["AccountingCode"]);
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["ErpCreditCardNo"]);
-                    gridView.RefreshRowCell(accountSumIndexNumbers[count], gridView.Columns["ErpSafeDepositCode"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["PlasiyerCode"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["MuhRefCode"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["ProjectCode"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["AccountingCode"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["ErpCreditCardNo"]);
+                    gridView.RefreshRowCell(accountSumIndexNumbers[index], gridView.Columns["ErpSafeDepositCode"]);
 
-                    count++;
+                    index++;
                 }
 
                 // Both flags are false for every type except CreditCard when the list is
@@ -349,7 +349,7 @@ namespace fenmeLia
                 // For card input, all "B" rows get the full success message and all "A" rows get
                 // none, because nothing was changed. A mix reports that only the "B" rows were
                 // changed.
-                if (!(changeSlipTypeVM.SlipType == TransactionVoucherType.CreditCard) || isAllCredit)
+                if (changeSlipTypeVM.SlipType != TransactionVoucherType.CreditCard || isAllCredit)
                     message = "Seçilen kayıtların fiş türü başarıyla değiştirilmiştir.";
                 else if (isAllDebit)
                     message = string.Empty;
@@ -369,8 +369,8 @@ namespace fenmeLia
             conditionValidationRule1.ConditionOperator = ConditionOperator.IsNotBlank;
             conditionValidationRule1.ErrorText = "Başlangıç ve bitiş tarihi girişi zorunludur.";
             conditionValidationRule1.ErrorType = ErrorType.Critical;
-            dxValidationProvider1.SetValidationRule(dtStart, conditionValidationRule1);
-            dxValidationProvider1.SetValidationRule(dtEnd, conditionValidationRule1);
+            requiredDateValidationProvider.SetValidationRule(dtStart, conditionValidationRule1);
+            requiredDateValidationProvider.SetValidationRule(dtEnd, conditionValidationRule1);
         }
         /// <summary>
         /// The range limit is 180 days. For example, 1 Jan to 30 Jun (180 days) passes, while 1 Jan
@@ -385,14 +385,14 @@ namespace fenmeLia
                 dateRangeValidationRule.ErrorText = "Başlangıç - bitiş tarih aralığı 6 aydan fazla seçilemez";
                 dateRangeValidationRule.Value1 = dtStart.DateTime;
                 dateRangeValidationRule.Value2 = dtEnd.DateTime;
-                dxValidationProvider3.SetValidationRule(dtEnd, dateRangeValidationRule);
+                dateRangeValidationProvider.SetValidationRule(dtEnd, dateRangeValidationRule);
             }
             else
             {
                 dateRangeValidationRule.ErrorText = "";
                 dateRangeValidationRule.Value1 = dtStart.DateTime;
                 dateRangeValidationRule.Value2 = dtEnd.DateTime;
-                dxValidationProvider3.SetValidationRule(dtEnd, dateRangeValidationRule);
+                dateRangeValidationProvider.SetValidationRule(dtEnd, dateRangeValidationRule);
             }
         }
 
@@ -400,7 +400,7 @@ namespace fenmeLia
         {
             // && short-circuits, so a later provider is not validated once an earlier one fails.
             // Only the first failing provider's errors are shown.
-            if (dxValidationProvider1.Validate() && dxValidationProvider2.Validate() && dxValidationProvider3.Validate())
+            if (requiredDateValidationProvider.Validate() && dateOrderValidationProvider.Validate() && dateRangeValidationProvider.Validate())
                 return true;
 
             return false;

@@ -97,13 +97,13 @@ namespace fenmeLia.Tests
                     dtEnd.EditValue = end;
                     window.Field<Button>("getDataButton").PerformClick();
                     var validation = window.Field<DXValidationProvider>(provider);
-                    var control = provider == "dxValidationProvider1" ? (Control)dtStart : dtEnd;
+                    var control = provider == "requiredDateValidationProvider" ? (Control)dtStart : dtEnd;
                     return validation.GetInvalidControls().Contains(control) ? validation.GetValidationRule(control).ErrorText : "";
                 });
 
-                Assert.Equal("Başlangıç ve bitiş tarihi girişi zorunludur.", list("dxValidationProvider1", null, DateTime.Today));
-                Assert.Equal("Bitiş tarihi, başlangıç tarihinden küçük olamaz.", list("dxValidationProvider2", DateTime.Today, DateTime.Today.AddDays(-5)));
-                Assert.Equal("Başlangıç - bitiş tarih aralığı 6 aydan fazla seçilemez", list("dxValidationProvider3", DateTime.Today.AddDays(-181), DateTime.Today));
+                Assert.Equal("Başlangıç ve bitiş tarihi girişi zorunludur.", list("requiredDateValidationProvider", null, DateTime.Today));
+                Assert.Equal("Bitiş tarihi, başlangıç tarihinden küçük olamaz.", list("dateOrderValidationProvider", DateTime.Today, DateTime.Today.AddDays(-5)));
+                Assert.Equal("Başlangıç - bitiş tarih aralığı 6 aydan fazla seçilemez", list("dateRangeValidationProvider", DateTime.Today.AddDays(-181), DateTime.Today));
                 Assert.Same(source, Ui.Call(() => window.Field<DevExpress.XtraGrid.GridControl>("grdAccountSummary").DataSource));
             }
         }
@@ -335,8 +335,8 @@ namespace fenmeLia.Tests
                     window.Grid.FocusedRowHandle = window.Handle(id);
                     typeof(AccountSummary).GetMethod("AccountSummary_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                         .Invoke(window.Form, new object[] { window.Form, new KeyEventArgs(Keys.F9) });
-                    var on = window.Field<ToolStripMenuItem>("ficInceleToolStripMenuItem").Enabled && window.Field<ToolStripMenuItem>("fisDegistirToolStripMenuItem").Enabled;
-                    window.Field<ContextMenuStrip>("contextMenuStrip1").Close();
+                    var on = window.Field<ToolStripMenuItem>("fisInceleToolStripMenuItem").Enabled && window.Field<ToolStripMenuItem>("fisDegistirToolStripMenuItem").Enabled;
+                    window.Field<ContextMenuStrip>("gridContextMenuStrip").Close();
                     return on;
                 });
                 Assert.False(menuOn("TX1001"));
@@ -352,9 +352,9 @@ namespace fenmeLia.Tests
                 window.List(120, 90);
                 Assert.False(Ui.Call(() =>
                 {
-                    var menu = window.Field<ContextMenuStrip>("contextMenuStrip1");
+                    var menu = window.Field<ContextMenuStrip>("gridContextMenuStrip");
                     menu.Show(window.Form.grdAccountSummary, System.Drawing.Point.Empty);
-                    var on = window.Field<ToolStripMenuItem>("ficInceleToolStripMenuItem").Enabled;
+                    var on = window.Field<ToolStripMenuItem>("fisInceleToolStripMenuItem").Enabled;
                     menu.Close();
                     return on;
                 }));
