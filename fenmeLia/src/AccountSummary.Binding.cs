@@ -239,7 +239,7 @@ namespace fenmeLia
                     // The document number is cut to 15 characters, e.g. a 20-character number
                     // keeps its first 15. BankDekontNo keeps the full value.
                     if (voucherType != (int)TransactionVoucherType.Bill && voucherType != (int)TransactionVoucherType.Check && voucherType != (int)TransactionVoucherType.SafeDeposit)
-                        dekontNo = x.DocumetNumber?.Length > 15 ? x.DocumetNumber.Substring(0, 15) : x.DocumetNumber;
+                        dekontNo = CutDekontNo(x.DocumetNumber);
                 }
 
                 dataList.Add(new NetsisAccountSummaryData()
@@ -363,6 +363,15 @@ namespace fenmeLia
         }
 
         /// <summary>
+        /// The ERP's document number holds at most 15 characters, so a longer bank document
+        /// number keeps its first 15.
+        /// </summary>
+        private static string CutDekontNo(string bankDekontNo)
+        {
+            return bankDekontNo?.Length > 15 ? bankDekontNo.Substring(0, 15) : bankDekontNo;
+        }
+
+        /// <summary>
         /// Switches the given rows to remittal and matches their codes again. indexNumbers must
         /// hold one grid row handle per summary, in the same order.
         /// </summary>
@@ -377,7 +386,7 @@ namespace fenmeLia
                 account.ErpCustomerCode = string.Empty;
                 // An existing ERP document number is kept. Otherwise the bank's document number is
                 // used, cut to 15 characters as in binding.
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? CutDekontNo(account.BankDekontNo) : account.DekontNo;
                 var erpCustomerCode = await ProcessHelper.GetMatchedCustomerCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Description, TransactionVoucherType.HavaleEft);
                 var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban, account.ReceiverAccountNo, account.Currency, account.Description, TransactionVoucherType.HavaleEft, _netHesCode);
                 // Status here depends only on the bank and customer match. The project,

@@ -43,7 +43,7 @@ namespace fenmeLia
                 account.ErpBankCode = string.Empty;
                 // Keeps an existing DekontNo and falls back to BankDekontNo, cut to 15 characters,
                 // only when it is null or empty.
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? CutDekontNo(account.BankDekontNo) : account.DekontNo;
 
                 var erpBankCode = await ProcessHelper.GetMatchedBankCodeByIbanOrAccountNoAsync(account.ReceiverIban,
                     account.ReceiverAccountNo, account.Currency, account.Description,
@@ -85,7 +85,7 @@ namespace fenmeLia
                 account.VoucherType = (int)voucherType;
                 account.ErpBankCode = string.Empty;
                 account.ErpCustomerCode = string.Empty;
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? CutDekontNo(account.BankDekontNo) : account.DekontNo;
 
                 gridView.SetRowCellValue(indexNumbers[index], "ErpCustomerCode", account.ErpCustomerCode);
                 gridView.SetRowCellValue(indexNumbers[index], "ErpBankCode", account.ErpBankCode);
@@ -168,7 +168,7 @@ namespace fenmeLia
 
                 account.HasVoucherTypeChanged = true;
                 account.VoucherType = (int)voucherType;
-                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? (account.BankDekontNo?.Length > 15 ? account.BankDekontNo.Substring(0, 15) : account.BankDekontNo) : account.DekontNo;
+                account.DekontNo = string.IsNullOrEmpty(account.DekontNo) ? CutDekontNo(account.BankDekontNo) : account.DekontNo;
 
                 gridView.SetRowCellValue(indexNumbers[index], "VoucherType", account.VoucherType);
                 gridView.SetRowCellValue(indexNumbers[index], "ErpSafeDepositCode", string.Empty);
